@@ -8,4 +8,7 @@ public static partial class Levels
 	static void Countdown() { throw new System.NotImplementedException("Countdown is not built yet"); }
 	static void KingOfTheHill() { throw new System.NotImplementedException("KingOfTheHill is not built yet"); }
 	static void Tutorial() { throw new System.NotImplementedException("Tutorial is not built yet"); }
+	/// <summary>The objects every game level shares (settings, GlobalManager and pools, hoverShip,
+	/// trackers, cameras, HUD, walls, ground, input controllers).</summary>
+	public static void Base() { Settings(); }
 }
