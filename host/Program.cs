@@ -46,18 +46,21 @@ public static class Program
 			return 2;
 		}
 
+		// A device the player touches a secondary pad on has one.
+		AndroidInput.secondaryTouchEnabled = events.Any(e => e.Value[0] == "pad");
 		Levels.Register();
 		World.LevelLoaded += name => Console.WriteLine("level loaded: " + name + Result(name));
 		World.LoadLevelNow(level);
 		events.Sort((a, b) => a.Key.CompareTo(b.Key));
-		int frames = (int)Math.Round(seconds / Time.fixedDeltaTime), next = 0;
+		float step = Time.frameLength;
+		int frames = (int)Math.Round(seconds / step), next = 0;
 		for (int f = 1; f <= frames && !Application.quitRequested; f++)
 		{
-			float now = f * Time.fixedDeltaTime;
+			float now = f * step;
 			for (; next < events.Count && events[next].Key <= now + 1e-4f; next++) Feed(events[next].Value);
 			World.RunFrame();
 			Input.EndFrame();
-			if (f % (int)Math.Round(1 / Time.fixedDeltaTime) == 0) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0,4:0}s {1}", now, Status()));
+			if (f % (int)Math.Round(1 / step) == 0) Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0,4:0}s {1}", now, Status()));
 		}
 		if (Application.quitRequested) Console.WriteLine("quit");
 		return 0;
@@ -101,12 +104,12 @@ public static class Program
 		return (s.previousWin ? " - game won, score " : " - game lost, score ") + s.lastScore;
 	}
 
-	/// <summary>What a player sees: the menu's labels, or the level's HUD, ship and targets.</summary>
+	/// <summary>What a player sees: the menu's labels (a row's labels together), or the level's HUD, ship and targets.</summary>
 	public static string Status()
 	{
 		string level = World.loadedLevel;
 		if (level == "MainMenuScene")
-			return level + ": " + string.Join(" | ", World.Scene().SelectMany(g => g.GetComponents(typeof(UILabel))).Cast<UILabel>().Where(l => l.enabled && l.text != "").Select(l => l.text));
+			return level + ": " + string.Join(" | ", World.Scene().SelectMany(g => g.GetComponents(typeof(UILabel))).Cast<UILabel>().Where(l => l.enabled && l.text != "").GroupBy(l => l.transform.parent).Select(row => string.Join("  ", row.Select(l => l.text))));
 		List<string> parts = new List<string> { level };
 		foreach (string hud in new[] { "HUD_ScoreText", "HUD_BonusText", "HUD_ClockText" })
 		{

@@ -29,6 +29,9 @@ public class GameCenterSupport : MonoBehaviour
         }
     }
 
+    // Hands the logon callback to the platform's sign-in when the component starts.
+    public void Start() { Social.localUser.Authenticate(GameCenterLogon); }
+
     public void PostScore(int newScore, string tableID)
     {
     }

@@ -138,8 +138,8 @@ public class playerMainScript : MonoBehaviour
     public playerMainScript()
     {
         fireRate = 0.09f;
-        // -999 is the "no analog input yet" sentinel; FixedUpdate skips steering and thrust until
-        // MoveAngle sets a real angle.
+        // -999 is the "no analog input yet" sentinel; FixedUpdate steers by the keys (DesktopMove)
+        // until MoveAngle sets a real angle.
         movementAngle = -999;
         turningCircle = 10;
         rayDistance = 100;
@@ -236,6 +236,10 @@ public class playerMainScript : MonoBehaviour
                 myRigidbody.AddRelativeForce(movementVector * movementForce);
             }
         }
+        else
+        {
+            this.DesktopMove();
+        }
     }
 
     public virtual void DesktopMove()
@@ -305,8 +309,9 @@ public class playerMainScript : MonoBehaviour
         // WaitForSeconds uses scaled time, so once timeScale is 0 this timer cannot complete again
         // until input restores it.
         yield return new WaitForSeconds(1f);
-        // No pause after death, even if the timer was already running.
-        if (dead)
+        // No pause once pausing is disabled (death, a level's end), even if the timer was already
+        // running.
+        if (disablePause)
         {
             yield break;
         }

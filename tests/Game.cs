@@ -46,7 +46,7 @@ public static class Game
 	/// <summary>Runs frames for the given unscaled seconds, as the host does.</summary>
 	public static void Run(float seconds)
 	{
-		int frames = (int)Math.Round(seconds / Time.fixedDeltaTime);
+		int frames = (int)Math.Round(seconds / Time.frameLength);
 		for (int i = 0; i < frames && !Application.quitRequested; i++)
 		{
 			World.RunFrame();

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -19,5 +20,32 @@ public class StartTests
 		Assert.False(s.useLatinFont);
 		Assert.NotEqual(english, LanguageManager.GetText("HUD_shield"));
 		Assert.NotEqual("HUD_shield", LanguageManager.GetText("HUD_shield"));
+	}
+
+	[Fact]
+	public void UnlistedLanguagesFallBackToEnglishAndEveryLanguageFileHoldsTheSameKeys()
+	{
+		Game.Load(Levels.First, () => Application.systemLanguage = SystemLanguage.French);
+		string french = LanguageManager.GetText("GUI_done");
+		Game.Load(Levels.First, () => Application.systemLanguage = SystemLanguage.English);
+		string english = LanguageManager.GetText("GUI_done");
+		Assert.NotEqual(english, french);
+		foreach (SystemLanguage unlisted in new[] { SystemLanguage.Japanese, SystemLanguage.Unknown })
+		{
+			Game.Load(Levels.First, () => Application.systemLanguage = unlisted);
+			Assert.Equal(english, LanguageManager.GetText("GUI_done"));
+			Assert.True(Game.Find<globalSettings>("globalSettings").useLatinFont);
+		}
+		// GameStick builds ignore the device language.
+		Game.Load(Levels.First, () => { Application.systemLanguage = SystemLanguage.French; Levels.GameStick = true; });
+		Assert.Equal(english, LanguageManager.GetText("GUI_done"));
+
+		foreach (Language language in System.Enum.GetValues(typeof(Language)))
+			Assert.Equal(Keys(Language.English), Keys(language));
+	}
+
+	static string[] Keys(Language language)
+	{
+		return ((TextAsset)Resources.Load("Languages/" + language)).text.Split('\n').Where(l => l.Contains("=")).Select(l => l.Substring(0, l.IndexOf('='))).OrderBy(k => k).ToArray();
 	}
 }

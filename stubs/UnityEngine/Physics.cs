@@ -28,7 +28,7 @@ namespace UnityEngine
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			if (isKinematic) return;
-			float dt = Time.fixedDeltaTime;
+			float dt = Time.deltaTime;
 			switch (mode)
 			{
 				case ForceMode.Force: velocity += force * (dt / mass); break;

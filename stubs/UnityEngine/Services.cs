@@ -13,9 +13,11 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time, deltaTime, timeScale = 1, fixedDeltaTime = 0.02f;
+		/// <summary>Host side: the unscaled length of a frame; one physics step runs each frame.</summary>
+		public const float frameLength = 0.02f;
 		public static int frameCount { get { return World.frame; } }
 		internal static void Reset() { time = deltaTime = 0; timeScale = 1; fixedDeltaTime = 0.02f; }
-		internal static void BeginFrame() { deltaTime = fixedDeltaTime * timeScale; time += deltaTime; }
+		internal static void BeginFrame() { deltaTime = frameLength * timeScale; time += deltaTime; }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }

@@ -100,6 +100,7 @@ namespace UnityEngine
 		internal static void Register(GameObject g)
 		{
 			g.inScene = !prefabMode;
+			g.awoken = g.inScene && !building;
 			objects.Add(g);
 		}
 
@@ -124,9 +125,14 @@ namespace UnityEngine
 			else foreach (GameObject h in Hierarchy(g)) coroutines.RemoveAll(c => c.owner.go == h);
 		}
 
+		/// <summary>Host side: the project's script execution order: when a level's objects wake,
+		/// behaviours of these types wake first, in this order; the rest follow in creation order.</summary>
+		public static Type[] executionOrder = new Type[0];
+
 		static void WakePending()
 		{
 			List<GameObject> list = objects.Where(g => g.inScene && !g.awoken && !g.destroyed && g.activeInHierarchy).ToList();
+			foreach (MonoBehaviour b in list.SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => Array.IndexOf(executionOrder, b.GetType()) >= 0).OrderBy(b => Array.IndexOf(executionOrder, b.GetType())).ToList()) Wake(b);
 			foreach (GameObject g in list) WakeObject(g);
 		}
 		static void WakeHierarchy(GameObject root)
@@ -275,6 +281,7 @@ namespace UnityEngine
 		static GameObject CopyObject(GameObject source, Dictionary<Object, Object> map)
 		{
 			GameObject copy = new GameObject(source.name);
+			copy.awoken = false;
 			map[source] = copy;
 			copy.tag = source.tag; copy.layer = source.layer; copy.activeSelf = source.activeSelf;
 			map[source.transform] = copy.transform;
@@ -360,24 +367,35 @@ namespace UnityEngine
 		// ---- the frame ----
 
 		/// <summary>Host side: runs one frame in the engine's order.</summary>
+		/// <summary>Start for enabled behaviours not yet started, those made meanwhile included, as the
+		/// engine does before its FixedUpdate, Update and LateUpdate passes (so before rendering).</summary>
+		static void RunStarts()
+		{
+			List<MonoBehaviour> list;
+			while ((list = Active<MonoBehaviour>().Where(b => b.enabled && !b.started).ToList()).Count > 0)
+				foreach (MonoBehaviour b in list)
+				{
+					if (b.destroyed || !b.go.activeInHierarchy || b.started) continue;
+					b.started = true;
+					object r = Invoke(b, "Start", null, false);
+					if (r is IEnumerator) StartCoroutine(b, (IEnumerator)r, null);
+				}
+		}
+
 		public static void RunFrame()
 		{
 			frame++;
 			Time.BeginFrame();
-			foreach (MonoBehaviour b in Active<MonoBehaviour>().Where(b => b.enabled && !b.started).ToList())
-			{
-				if (b.destroyed || !b.go.activeInHierarchy) continue;
-				b.started = true;
-				object r = Invoke(b, "Start", null, false);
-				if (r is IEnumerator) StartCoroutine(b, (IEnumerator)r, null);
-			}
+			RunStarts();
 			if (Time.timeScale > 0)
 			{
 				Broadcast("FixedUpdate", true);
-				Physics.Step(Time.fixedDeltaTime * Time.timeScale);
+				Physics.Step(Time.deltaTime);
 			}
+			RunStarts();
 			Broadcast("Update", true);
 			RunCoroutines(false);
+			RunStarts();
 			Broadcast("LateUpdate", true);
 			RunCoroutines(true);
 			Renderer.UpdateVisibility();
@@ -392,13 +410,6 @@ namespace UnityEngine
 				pendingLevel = null;
 				LoadLevelNow(name);
 			}
-		}
-
-		/// <summary>Host side: runs frames for the given simulated seconds of unscaled frames.</summary>
-		public static void Run(float seconds)
-		{
-			int frames = (int)Math.Round(seconds / Time.fixedDeltaTime);
-			for (int i = 0; i < frames && !Application.quitRequested; i++) RunFrame();
 		}
 	}
 

@@ -1,0 +1,160 @@
+using UnityEngine;
+using static Levels;
+
+/// <summary>
+/// The enemies' prefabs the modes lay out: turrets, tractor beams, air-drop callers and the
+/// drop-ins they call, gunships, missile ships, seed ships with their escort zones, escorts and
+/// the tutorial's target. Blank art: a renderer for visibility, colliders, the scripts' fields.
+/// </summary>
+public static class Enemies
+{
+	/// <summary>A turret on a support, firing bullets at the ship while seen.</summary>
+	public static GameObject Turret()
+	{
+		return Prefab("Turret", g =>
+		{
+			Target(g, 8, 2, 100, true);
+			Add<enemyTurretController>(g);
+			Obj("support", g.transform);
+			Obj("turret", g.transform).transform.localPosition = new Vector3(0, 0.5f, 0);
+		});
+	}
+
+	/// <summary>A ground target whose beam child locks the ship that enters its trigger.</summary>
+	public static GameObject TractorBeam()
+	{
+		return Prefab("TractorBeam", g =>
+		{
+			Target(g, 8, 2, 150, false);
+			GameObject beam = Obj("beam", g.transform);
+			Add<SphereCollider>(beam, c => { c.radius = 48; c.isTrigger = true; });
+			Add<AudioSource>(beam);
+			Add<LineRenderer>(beam);
+			Add<enemyBehaviourTractorBeam>(beam);
+		});
+	}
+
+	/// <summary>A ground target that marks a spot and calls drop-ins onto it while seen.</summary>
+	public static GameObject AirDropCaller()
+	{
+		return Prefab("AirDropCaller", g =>
+		{
+			Target(g, 8, 3, 150, true);
+			Add<LineRenderer>(Obj("line", g.transform));
+			Add<enemyCallAirDrop>(g, c => { c.airDrop = DropIn(); c.targetPrefab = Marker("dropMarker"); });
+		});
+	}
+
+	/// <summary>Falls onto the ground and fires a volley of pooled missiles at the ship.</summary>
+	public static GameObject DropIn()
+	{
+		return Prefab("DropIn", g =>
+		{
+			g.tag = "EnemyTarget";
+			g.transform.localScale = new Vector3(5, 5, 5);
+			Box(g, Vector3.one, true);
+			Add<MeshRenderer>(g);
+			Add<enemyDropIn>(g);
+		});
+	}
+
+	/// <summary>A gunship parked until the ship's tracker reaches it; then it hovers, chases and shoots.</summary>
+	public static GameObject Gunship() { return Tracker("Gunship", 2, 200, true); }
+
+	/// <summary>The gunship's variant firing missiles.</summary>
+	public static GameObject MissileShip() { return Tracker("MissileShip", 3, 250, false); }
+
+	/// <summary>Cruises, lands, seeds a turret and climbs again; escorts keep to its two zones.</summary>
+	public static GameObject SeedShip()
+	{
+		return Prefab("SeedShip", g =>
+		{
+			Target(g, 12, 5, 300, true);
+			foreach (int side in new[] { -1, 1 })
+			{
+				GameObject zone = Obj(side < 0 ? "leftEscortZone" : "rightEscortZone", g.transform);
+				zone.transform.localPosition = new Vector3(side * 3, 0, 0);
+				Add<SphereCollider>(zone, c => { c.radius = 12; c.isTrigger = true; });
+			}
+			Add<enemyBehaviourSeedShip>(g, s =>
+			{
+				s.locationPrefab = Marker("seedLocation");
+				s.seedPrefab = Turret();
+				s.shadowPrefab = Shadow();
+				s.seedTime = 3;
+				s.speed = 20;
+				s.turningCircle = 1;
+				s.distance = 10;
+			});
+		});
+	}
+
+	/// <summary>Follows a seed ship's escort zone and turns on the ship inside it.</summary>
+	public static GameObject Escort()
+	{
+		return Prefab("Escort", g =>
+		{
+			Flyer(g, 2, 150);
+			Add<enemyBehaviorEscort>(g, e => { e.speed = 2; e.leftEngine = Engine(g, "leftEngine"); e.rightEngine = Engine(g, "rightEngine"); });
+			Add<enemyBehaviourShootAtPlayer>(g);
+		});
+	}
+
+	/// <summary>The tutorial's still target, counted for the win.</summary>
+	public static GameObject TutorialTarget()
+	{
+		return Prefab("TutorialTarget", g => Target(g, 8, 2, 100, false));
+	}
+
+	// ---- shared parts ----
+
+	/// <summary>Tag, solid box, renderer, kinematic body (the ground sweeps need one) and targetManager.</summary>
+	static void Target(GameObject g, float size, int hitPoints, int score, bool behaviour)
+	{
+		g.tag = "EnemyTarget";
+		g.transform.localScale = new Vector3(size, size, size);
+		Box(g, Vector3.one);
+		Add<MeshRenderer>(g);
+		Add<Rigidbody>(g, r => { r.useGravity = false; r.isKinematic = true; r.drag = 1; });
+		Add<targetManager>(g, t =>
+		{
+			t.hitPoints = hitPoints;
+			t.scorePoints = score;
+			t.canDropBonus = true;
+			t.showScorePoints = true;
+			t.isGroundBased = true;
+			t.hasBehaviourToStop = behaviour;
+		});
+	}
+
+	/// <summary>A target that hovers over the terrain once the ship is near.</summary>
+	static void Flyer(GameObject g, int hitPoints, int score)
+	{
+		Target(g, 6, hitPoints, score, true);
+		g.GetComponent<targetManager>().isGroundBased = false;
+		Add<hoverOverTerrain>(g, h => h.shadowPrefab = Shadow());
+	}
+
+	static GameObject Tracker(string name, int hitPoints, int score, bool bullets)
+	{
+		return Prefab(name, g =>
+		{
+			Flyer(g, hitPoints, score);
+			Add<enemyBehaviourTrackPlayer>(g, t => { t.speed = 2; t.leftEngine = Engine(g, "leftEngine"); t.rightEngine = Engine(g, "rightEngine"); });
+			if (bullets) Add<enemyBehaviourShootAtPlayer>(g);
+			else Add<enemyBehaviourFireMisslesAtPlayer>(g);
+		});
+	}
+
+	static Transform Engine(GameObject ship, string name)
+	{
+		GameObject e = Obj(name, ship.transform);
+		Add<Animation>(e);
+		Add<TrailRenderer>(e);
+		return e.transform;
+	}
+
+	static Transform Shadow() { return Marker("shadow").transform; }
+
+	static GameObject Marker(string name) { return Prefab(name, g => { Add<MeshRenderer>(g); }); }
+}
