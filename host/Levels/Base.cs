@@ -154,7 +154,7 @@ public static partial class Levels
 	{
 		return Prefab("bonus", g =>
 		{
-			Box(g, new Vector3(8, 8, 8), true).enabled = false;
+			Box(g, new Vector3(10, 80, 10), true).enabled = false; // tall: the ship hovers 30 above a landed pickup
 			Add<AudioSource>(g);
 			Add<Light>(g);
 			Add<bonusFromPool>(g, b =>

@@ -47,7 +47,7 @@ namespace UnityEngine
 		/// <summary>Host side: empties the world and the engine's static state (for tests).</summary>
 		public static void Reset()
 		{
-			objects.Clear(); coroutines.Clear(); pendingDestroys.Clear(); toAwake.Clear();
+			objects.Clear(); live.Clear(); coroutines.Clear(); pendingDestroys.Clear(); toAwake.Clear();
 			levels.Clear(); pendingLevel = null; loadedLevel = null; frame = 0; building = prefabMode = false;
 			LevelLoaded = null;
 			Physics.Reset(); Time.Reset(); Input.Reset(); Application.Reset();
@@ -104,15 +104,18 @@ namespace UnityEngine
 			objects.Add(g);
 		}
 
+		// The scene's components in the order they came, looked through each frame.
+		static List<Component> live = new List<Component>();
 		internal static void Added(Component c)
 		{
+			if (c.go.inScene) live.Add(c);
 			if (c is MonoBehaviour && c.go.awoken && c.go.inScene && c.go.activeInHierarchy) Wake((MonoBehaviour)c);
 		}
 
 		/// <summary>Active objects of the scene, prefabs and destroyed ones left out.</summary>
 		public static IEnumerable<GameObject> Scene() { return objects.Where(g => g.inScene && !g.destroyed && g.activeInHierarchy); }
-		internal static IEnumerable<Component> FindObjectsOfType(Type t) { return Scene().SelectMany(g => g.components.Where(c => t.IsInstanceOfType(c) && !c.destroyed)); }
-		internal static IEnumerable<T> Active<T>() where T : Component { return FindObjectsOfType(typeof(T)).Cast<T>(); }
+		internal static IEnumerable<Component> FindObjectsOfType(Type t) { return live.Where(c => t.IsInstanceOfType(c) && !c.destroyed && c.go.activeInHierarchy); }
+		internal static IEnumerable<T> Active<T>() where T : Component { return live.OfType<T>().Where(c => !c.destroyed && c.go.activeInHierarchy); }
 
 		static IEnumerable<GameObject> Hierarchy(GameObject g) { return new[] { g }.Concat(g.transform.children.SelectMany(c => Hierarchy(c.gameObject))); }
 
@@ -153,10 +156,10 @@ namespace UnityEngine
 
 		// ---- messages ----
 
-		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static Dictionary<Tuple<Type, string, bool>, MethodInfo> methods = new Dictionary<Tuple<Type, string, bool>, MethodInfo>();
 		static MethodInfo FindMethod(Type type, string name, bool withArg)
 		{
-			string key = type.FullName + "." + name + withArg;
+			Tuple<Type, string, bool> key = Tuple.Create(type, name, withArg);
 			MethodInfo m;
 			if (!methods.TryGetValue(key, out m)) methods[key] = m = LookUp(type, name, withArg);
 			return m;
@@ -179,10 +182,24 @@ namespace UnityEngine
 			MethodInfo m = FindMethod(b.GetType(), name, withArg);
 			if (m == null) return null;
 			ParameterInfo[] ps = m.GetParameters();
+			if (ps.Length == 0) return Call(m)(b);
 			object[] args = new object[ps.Length];
 			if (ps.Length == 1) args[0] = Coerce(arg, ps[0].ParameterType);
 			try { return m.Invoke(b, args); }
 			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+		}
+
+		static Dictionary<MethodInfo, Func<object, object>> calls = new Dictionary<MethodInfo, Func<object, object>>();
+		static Func<object, object> Call(MethodInfo m)
+		{
+			Func<object, object> f;
+			if (calls.TryGetValue(m, out f)) return f;
+			var self = System.Linq.Expressions.Expression.Parameter(typeof(object));
+			var call = System.Linq.Expressions.Expression.Call(System.Linq.Expressions.Expression.Convert(self, m.DeclaringType), m);
+			System.Linq.Expressions.Expression body = m.ReturnType == typeof(void)
+				? (System.Linq.Expressions.Expression)System.Linq.Expressions.Expression.Block(call, System.Linq.Expressions.Expression.Constant(null))
+				: System.Linq.Expressions.Expression.Convert(call, typeof(object));
+			return calls[m] = System.Linq.Expressions.Expression.Lambda<Func<object, object>>(body, self).Compile();
 		}
 
 		static object Coerce(object arg, Type t)
@@ -290,6 +307,7 @@ namespace UnityEngine
 				Component n = (Component)Activator.CreateInstance(c.GetType(), true);
 				n.go = copy;
 				copy.components.Add(n);
+				if (copy.inScene) live.Add(n);
 				map[c] = n;
 			}
 			foreach (Transform child in source.transform.children.Where(c => !c.destroyed))
@@ -404,6 +422,7 @@ namespace UnityEngine
 				pendingDestroys.Remove(d);
 				DestroyNow(d.Key);
 			}
+			live.RemoveAll(c => c.destroyed);
 			if (pendingLevel != null)
 			{
 				string name = pendingLevel;
