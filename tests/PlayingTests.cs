@@ -116,7 +116,7 @@ public class PlayingTests
 		bulletPoolManager pool = Game.Find<bulletPoolManager>("GlobalManager");
 		Assert.Equal(4, (byte)F(pool, "lastBullet"));
 		Vector3 aim = GameObject.Find("Bullet0").transform.forward;
-		Assert.Equal(Math.Atan2(15, 60 - 0), Math.Atan2(aim.x, aim.z), 1);
+		Assert.Equal(Math.Atan2(15, 60), Math.Atan2(aim.x, aim.z), 1);
 		Game.Run(1);
 		Assert.True(near == null && far != null);
 		Assert.Equal("10", Hud("HUD_ScoreText"));

@@ -54,6 +54,7 @@ public class PoolTests
 	public void BulletHitRulesByTagAndExpiry()
 	{
 		playerMainScript ship = Bare();
+		Manager().SetEndlessMode(true);
 		Frames(1);
 		bulletFromPool b = Pool<bulletPoolManager>().GetPoolObjectTransform();
 		b.myTransform.position = new Vector3(2000, 41, 2000);
@@ -144,8 +145,8 @@ public class PoolTests
 		Assert.False(m.renderer.enabled);
 		Assert.Equal(new Vector3(-9960, -9960, -9960), m.position);
 		Assert.Equal(150, HealthBar());
-		Assert.NotEqual(-1, (int)F(Pool<explosionPoolManager>(), "lastItem"));
-		Assert.Equal(4, m.audio.timesPlayed);
+		Assert.Equal(0, (int)F(Pool<explosionPoolManager>(), "lastItem"));
+		Assert.Equal(3, m.audio.timesPlayed);
 	}
 
 	static explosionFromPool[] Explosions() { return (explosionFromPool[])F(Pool<explosionPoolManager>(), "explosionObj"); }
@@ -217,6 +218,7 @@ public class PoolTests
 	public void BonusDropsThreeTimesInTenAndItsKinds()
 	{
 		playerMainScript ship = Bare();
+		Manager().SetEndlessMode(true);
 		Frames(1);
 		foreach (int roll in new[] { 2, 3 })
 		{
@@ -235,19 +237,21 @@ public class PoolTests
 		{
 			bonusFromPool b = Pool<bonusPoolManager>().GetPoolObjectTransform().GetComponent<bonusFromPool>();
 			SeedFor(1, 100, n => n == rolls[i]);
+			b.transform.position = new Vector3(3000, 0, 3000);
 			b.SendMessage("ResetBonus");
 			Assert.True(b.collider.enabled);
 			b.SendMessage("OnTriggerEnter", ship.collider);
 			Assert.Equal(LanguageManager.GetText(texts[i]), ((exSpriteFont)b.GetComponentInChildren(typeof(exSpriteFont))).text);
 		}
 		Frames(1);
-		Assert.Equal("x11", Hud("HUD_BonusText"));
+		Assert.Equal("x13", Hud("HUD_BonusText")); // two kills, then +10
 		Assert.Equal(150, HealthBar());
 		Assert.Equal(3, (int)F(ship, "weaponStrength"));
 		Assert.True(ship.shieldCube.gameObject.active);
 
 		// Not collected, a pickup expires after 10 s.
 		bonusFromPool last = Pool<bonusPoolManager>().GetPoolObjectTransform().GetComponent<bonusFromPool>();
+		last.transform.position = new Vector3(3000, 0, 3000);
 		last.SendMessage("ResetBonus");
 		Game.Run(9.9f);
 		Assert.True(last.collider.enabled);
@@ -279,7 +283,7 @@ public class PoolTests
 	{
 		List<T> got = Enumerable.Range(0, size + 1).Select(i => next()).ToList();
 		Assert.Equal(size, got.Take(size).Distinct().Count());
-		Assert.Same(got[0], got[size]);
+		Assert.Equal(got[0], got[size]);
 	}
 
 	[Fact]

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -143,7 +142,7 @@ public static partial class Levels
 			Add<AudioSource>(e);
 			Add<explosionFromPool>(e, x =>
 			{
-				x.flarePrefab = Prefab("flare", f => Add<MeshRenderer>(f)).transform;
+				x.flarePrefab = Prefab("flare", f => { f.transform.localScale = new Vector3(8, 8, 8); Add<MeshRenderer>(f); }).transform;
 				x.fragmentPrefab = Prefab("fragment", f => Add<MeshRenderer>(f)).transform;
 				x.shockwavePrefab = Prefab("shockwave", f => Add<MeshRenderer>(f)).transform;
 			});

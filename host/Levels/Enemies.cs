@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using static Levels;
 
@@ -5,6 +6,8 @@ using static Levels;
 /// The enemies' prefabs the modes lay out: turrets, tractor beams, air-drop callers and the
 /// drop-ins they call, gunships, missile ships, seed ships with their escort zones, escorts and
 /// the tutorial's target. Blank art: a renderer for visibility, colliders, the scripts' fields.
+/// Children keep their world scale when parented under a scaled target (as the engine does), so
+/// their collider sizes are in world units.
 /// </summary>
 public static class Enemies
 {
@@ -59,10 +62,24 @@ public static class Enemies
 	}
 
 	/// <summary>A gunship parked until the ship's tracker reaches it; then it hovers, chases and shoots.</summary>
-	public static GameObject Gunship() { return Tracker("Gunship", 2, 200, true); }
+	public static GameObject Gunship()
+	{
+		return Prefab("Gunship", g =>
+		{
+			Transform[] engines = Flyer(g, 2, 200);
+			Add<enemyBehaviourTrackPlayer>(g, t => { t.speed = 30; t.leftEngine = engines[0]; t.rightEngine = engines[1]; });
+		});
+	}
 
-	/// <summary>The gunship's variant firing missiles.</summary>
-	public static GameObject MissileShip() { return Tracker("MissileShip", 3, 250, false); }
+	/// <summary>A grounded launcher firing missiles at the ship while seen.</summary>
+	public static GameObject MissileShip()
+	{
+		return Prefab("MissileShip", g =>
+		{
+			Target(g, 8, 3, 250, true);
+			Add<enemyBehaviourFireMisslesAtPlayer>(g);
+		});
+	}
 
 	/// <summary>Cruises, lands, seeds a turret and climbs again; escorts keep to its two zones.</summary>
 	public static GameObject SeedShip()
@@ -74,7 +91,7 @@ public static class Enemies
 			{
 				GameObject zone = Obj(side < 0 ? "leftEscortZone" : "rightEscortZone", g.transform);
 				zone.transform.localPosition = new Vector3(side * 3, 0, 0);
-				Add<SphereCollider>(zone, c => { c.radius = 12; c.isTrigger = true; });
+				Add<SphereCollider>(zone, c => { c.radius = 60; c.isTrigger = true; });
 			}
 			Add<enemyBehaviourSeedShip>(g, s =>
 			{
@@ -94,9 +111,8 @@ public static class Enemies
 	{
 		return Prefab("Escort", g =>
 		{
-			Flyer(g, 2, 150);
-			Add<enemyBehaviorEscort>(g, e => { e.speed = 2; e.leftEngine = Engine(g, "leftEngine"); e.rightEngine = Engine(g, "rightEngine"); });
-			Add<enemyBehaviourShootAtPlayer>(g);
+			Transform[] engines = Flyer(g, 2, 150);
+			Add<enemyBehaviorEscort>(g, e => { e.speed = 30; e.leftEngine = engines[0]; e.rightEngine = engines[1]; });
 		});
 	}
 
@@ -127,31 +143,21 @@ public static class Enemies
 		});
 	}
 
-	/// <summary>A target that hovers over the terrain once the ship is near.</summary>
-	static void Flyer(GameObject g, int hitPoints, int score)
+	/// <summary>A flying target shooting at the ship, hovering over the terrain once the ship is near,
+	/// with its two engines (animation and trail).</summary>
+	static Transform[] Flyer(GameObject g, int hitPoints, int score)
 	{
 		Target(g, 6, hitPoints, score, true);
 		g.GetComponent<targetManager>().isGroundBased = false;
 		Add<hoverOverTerrain>(g, h => h.shadowPrefab = Shadow());
-	}
-
-	static GameObject Tracker(string name, int hitPoints, int score, bool bullets)
-	{
-		return Prefab(name, g =>
+		Add<enemyBehaviourShootAtPlayer>(g);
+		return new[] { "leftEngine", "rightEngine" }.Select(name =>
 		{
-			Flyer(g, hitPoints, score);
-			Add<enemyBehaviourTrackPlayer>(g, t => { t.speed = 2; t.leftEngine = Engine(g, "leftEngine"); t.rightEngine = Engine(g, "rightEngine"); });
-			if (bullets) Add<enemyBehaviourShootAtPlayer>(g);
-			else Add<enemyBehaviourFireMisslesAtPlayer>(g);
-		});
-	}
-
-	static Transform Engine(GameObject ship, string name)
-	{
-		GameObject e = Obj(name, ship.transform);
-		Add<Animation>(e);
-		Add<TrailRenderer>(e);
-		return e.transform;
+			GameObject e = Obj(name, g.transform);
+			Add<Animation>(e);
+			Add<TrailRenderer>(e);
+			return e.transform;
+		}).ToArray();
 	}
 
 	static Transform Shadow() { return Marker("shadow").transform; }

@@ -49,11 +49,11 @@ public static partial class Levels
 	/// and burst-firing gunships, each with its package ring and enemy pool.</summary>
 	public static void AirdropManagers()
 	{
-		AirdropManager("GunshipManager", Hunter("GunshipHunter", 3, 100, h => h.p_missileFireRate = 0), 10);
+		AirdropManager("GunshipManager", Hunter("GunshipHunter", 2, 100, h => { h.p_bulletFireRate = 6; h.p_missileFireRate = 0; }), 10);
 		AirdropManager("Manager_MissileHunter", Hunter("MissileHunter", 5, 250, h =>
 		{
 			h.p_bulletFireRate = 0;
-			h.p_missileFireRate = 4;
+			h.p_missileFireRate = 6;
 			h.p_burstMissileMode = true;
 			h.p_burstMissileAmount = 2;
 			h.p_burstMissileRange = 20;
@@ -61,6 +61,7 @@ public static partial class Levels
 		}), 5);
 		AirdropManager("Manager_LargeBurstGunshipHunter", Hunter("BurstGunshipHunter", 8, 400, h =>
 		{
+			h.p_bulletFireRate = 4;
 			h.p_missileFireRate = 0;
 			h.p_burstMode = true;
 			h.p_burstAmount = 5;
@@ -101,7 +102,7 @@ public static partial class Levels
 			g.transform.localScale = new Vector3(8, 4, 8);
 			Add<MeshRenderer>(g);
 			Box(g, Vector3.one);
-			Add<Rigidbody>(g, r => { r.useGravity = false; r.drag = 1; });
+			Add<Rigidbody>(g, r => { r.useGravity = false; r.drag = 0.5f; });
 			Add<targetManager>(g, t =>
 			{
 				t.hitPoints = hitPoints;

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's physics (UnityEngine): Rigidbody, Box and Sphere colliders as
 // axis-aligned bounds, trigger enter/exit messages, Physics.Raycast and Rigidbody.SweepTest.
-// Plain integration only: no collision response.
+// Plain integration; a moving body's solid collider is pushed out of static solid colliders.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -106,6 +106,10 @@ namespace UnityEngine
 				rb.transform.position += rb.velocity * dt;
 			}
 			Collider[] all = World.Active<Collider>().Where(c => c.enabled).ToArray();
+			Collider[] solids = all.Where(c => !c.isTrigger && (c.rigidbody == null || c.rigidbody.isKinematic)).ToArray();
+			foreach (Rigidbody rb in World.Active<Rigidbody>().Where(r => !r.isKinematic && r.collider != null && r.collider.enabled && !r.collider.isTrigger).ToList())
+				foreach (Collider c in solids)
+					if (!c.transform.IsChildOf(rb.transform)) PushOut(rb, c.bounds);
 			Bounds[] bounds = all.Select(c => c.bounds).ToArray();
 			HashSet<Tuple<Collider, Collider>> now = new HashSet<Tuple<Collider, Collider>>();
 			for (int i = 0; i < all.Length; i++)
@@ -123,6 +127,21 @@ namespace UnityEngine
 				touching.Add(p);
 				Notify("OnTriggerEnter", p);
 			}
+		}
+
+		// Moves the body out along the axis of least overlap and stops it going further in.
+		static void PushOut(Rigidbody rb, Bounds other)
+		{
+			Bounds b = rb.collider.bounds;
+			if (!b.Intersects(other)) return;
+			Vector3 d = b.center - other.center, depth = b.extents + other.extents;
+			float[] over = { depth.x - Math.Abs(d.x), depth.y - Math.Abs(d.y), depth.z - Math.Abs(d.z) };
+			int axis = over[0] <= over[1] && over[0] <= over[2] ? 0 : over[1] <= over[2] ? 1 : 2;
+			Vector3 n = axis == 0 ? Vector3.right : axis == 1 ? Vector3.up : Vector3.forward;
+			float side = Vector3.Dot(d, n) >= 0 ? 1 : -1;
+			rb.transform.position += n * (over[axis] * side);
+			float into = Vector3.Dot(rb.velocity, n) * side;
+			if (into < 0) rb.velocity -= n * (into * side);
 		}
 
 		static void Notify(string message, Tuple<Collider, Collider> p)

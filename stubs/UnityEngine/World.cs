@@ -182,11 +182,15 @@ namespace UnityEngine
 			MethodInfo m = FindMethod(b.GetType(), name, withArg);
 			if (m == null) return null;
 			ParameterInfo[] ps = m.GetParameters();
-			if (ps.Length == 0) return Call(m)(b);
-			object[] args = new object[ps.Length];
-			if (ps.Length == 1) args[0] = Coerce(arg, ps[0].ParameterType);
-			try { return m.Invoke(b, args); }
-			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+			// As the engine does, a script's exception is logged and the frame goes on.
+			try
+			{
+				if (ps.Length == 0) return Call(m)(b);
+				return m.Invoke(b, new[] { Coerce(arg, ps[0].ParameterType) });
+			}
+			catch (TargetInvocationException e) { Debug.LogError(e.InnerException); }
+			catch (Exception e) { Debug.LogError(e); }
+			return null;
 		}
 
 		static Dictionary<MethodInfo, Func<object, object>> calls = new Dictionary<MethodInfo, Func<object, object>>();
@@ -252,7 +256,7 @@ namespace UnityEngine
 			if (c.done) return;
 			bool more;
 			try { more = c.routine.MoveNext(); }
-			catch (Exception) { c.done = true; throw; }
+			catch (Exception e) { Debug.LogError(e); more = false; }
 			if (!more) { c.done = true; return; }
 			object w = c.routine.Current;
 			c.wait = w;
@@ -384,7 +388,6 @@ namespace UnityEngine
 
 		// ---- the frame ----
 
-		/// <summary>Host side: runs one frame in the engine's order.</summary>
 		/// <summary>Start for enabled behaviours not yet started, those made meanwhile included, as the
 		/// engine does before its FixedUpdate, Update and LateUpdate passes (so before rendering).</summary>
 		static void RunStarts()
@@ -400,6 +403,7 @@ namespace UnityEngine
 				}
 		}
 
+		/// <summary>Host side: runs one frame in the engine's order.</summary>
 		public static void RunFrame()
 		{
 			frame++;

@@ -1,4 +1,0 @@
-// Placeholders until each level's builder is written.
-public static partial class Levels
-{
-}
