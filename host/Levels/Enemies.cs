@@ -44,7 +44,7 @@ public static class Enemies
 		{
 			Target(g, 8, 3, 150, true);
 			Add<LineRenderer>(Obj("line", g.transform));
-			Add<enemyCallAirDrop>(g, c => { c.airDrop = DropIn(); c.targetPrefab = Marker("dropMarker"); });
+			Add<enemyCallAirDrop>(g, c => { c.airDrop = DropIn(); c.targetPrefab = BlankArt("dropMarker").gameObject; });
 		});
 	}
 
@@ -95,7 +95,7 @@ public static class Enemies
 			}
 			Add<enemyBehaviourSeedShip>(g, s =>
 			{
-				s.locationPrefab = Marker("seedLocation");
+				s.locationPrefab = BlankArt("seedLocation").gameObject;
 				s.seedPrefab = Turret();
 				s.shadowPrefab = Shadow();
 				s.seedTime = 3;
@@ -151,16 +151,8 @@ public static class Enemies
 		g.GetComponent<targetManager>().isGroundBased = false;
 		Add<hoverOverTerrain>(g, h => h.shadowPrefab = Shadow());
 		Add<enemyBehaviourShootAtPlayer>(g);
-		return new[] { "leftEngine", "rightEngine" }.Select(name =>
-		{
-			GameObject e = Obj(name, g.transform);
-			Add<Animation>(e);
-			Add<TrailRenderer>(e);
-			return e.transform;
-		}).ToArray();
+		return Engines(g);
 	}
 
-	static Transform Shadow() { return Marker("shadow").transform; }
-
-	static GameObject Marker(string name) { return Prefab(name, g => { Add<MeshRenderer>(g); }); }
+	static Transform Shadow() { return BlankArt("shadow"); }
 }

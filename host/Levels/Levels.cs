@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -80,6 +81,21 @@ public static partial class Levels
 	public static GameObject Prefab(string name, Action<GameObject> make)
 	{
 		return World.Prefab(() => { GameObject g = Obj(name); make(g); return g; });
+	}
+
+	/// <summary>Blank art: a prefab with only a renderer.</summary>
+	public static Transform BlankArt(string name) { return Prefab(name, g => { Add<MeshRenderer>(g); return g.transform; }); }
+
+	/// <summary>A ship's two engines, each with its animation and trail.</summary>
+	public static Transform[] Engines(GameObject ship)
+	{
+		return new[] { "leftEngine", "rightEngine" }.Select(name =>
+		{
+			GameObject e = Obj(name, ship.transform);
+			Add<Animation>(e);
+			Add<TrailRenderer>(e);
+			return e.transform;
+		}).ToArray();
 	}
 
 	/// <summary>A box collider on the object, solid or a trigger.</summary>

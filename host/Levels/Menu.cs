@@ -75,7 +75,4 @@ public static partial class Levels
 		Add<MenuClickListener>(b, l => l.methodNameToCall = method);
 		return b;
 	}
-
-	/// <summary>A prefab of blank placeholder art: a renderer and nothing else.</summary>
-	static Transform BlankArt(string name) { return Prefab(name, g => { Add<MeshRenderer>(g); return g.transform; }); }
 }

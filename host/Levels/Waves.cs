@@ -114,7 +114,7 @@ public static partial class Levels
 			Add<show_Moving_OnRadar>(g, r => r.spritePrefab = BlipPrefab());
 			Add<js_Enemy_Hunter>(g, h =>
 			{
-				h.p_engineToAnimate = new[] { HunterEngine(g, "leftEngine"), HunterEngine(g, "rightEngine") };
+				h.p_engineToAnimate = Engines(g);
 				h.m_chaseTurnAmount = 2;
 				h.m_attackTurnAmount = 3;
 				h.p_speed = 20;
@@ -122,14 +122,6 @@ public static partial class Levels
 				weapons(h);
 			});
 		});
-	}
-
-	static Transform HunterEngine(GameObject ship, string name)
-	{
-		GameObject e = Obj(name, ship.transform);
-		Add<Animation>(e);
-		Add<TrailRenderer>(e);
-		return e.transform;
 	}
 
 	/// <summary>The smart bomb: a growing trigger sphere that kills the targets it touches.</summary>
