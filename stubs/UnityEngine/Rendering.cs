@@ -85,11 +85,8 @@ namespace UnityEngine
 		}
 	}
 
-	public class AudioClip : Object { }
-
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
 		public float volume = 1;
 		public bool loop, isPlaying;
 		/// <summary>Stand-in state: how often Play was called.</summary>
@@ -107,13 +104,12 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		public AnimationClip clip;
 		public bool isPlaying;
 		/// <summary>Stand-in state: how often Play was called.</summary>
 		public int timesPlayed;
 		/// <summary>Stand-in state: the clip named last.</summary>
 		public string lastPlayed;
-		public bool Play() { return Play(clip == null ? null : clip.name); }
+		public bool Play() { return Play(null); }
 		public bool Play(string name) { isPlaying = true; timesPlayed++; lastPlayed = name; return true; }
 		public void Stop() { isPlaying = false; }
 	}

@@ -29,7 +29,7 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
-	public enum KeyCode { None, A, B, Q, Escape, Home, Menu, LeftArrow, RightArrow, UpArrow, DownArrow }
+	public enum KeyCode { None, A, B, Q, Escape, Home, Menu, LeftArrow, RightArrow }
 
 	public static class Input
 	{
@@ -98,7 +98,7 @@ namespace UnityEngine
 
 	public struct Resolution { public int width, height; }
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
-	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+	public static class SleepTimeout { public const int SystemSetting = -2; }
 	public static class Handheld { public static bool use32BitDisplayBuffer = true; }
 
 	public static class Screen
@@ -132,7 +132,6 @@ namespace UnityEngine
 			AudioListener.volume = 1;
 		}
 		internal static int LevelIndex(string name) { if (!order.Contains(name)) order.Add(name); return order.IndexOf(name); }
-		public static string loadedLevelName { get { return World.loadedLevel; } }
 		public static void LoadLevel(string name) { World.LoadLevel(name); }
 		public static void Quit() { quitRequested = true; }
 	}
@@ -178,7 +177,6 @@ namespace UnityEngine
 		/// <summary>Set by the host; false otherwise.</summary>
 		public static bool isDebugBuild;
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine(message); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
 	}
 
@@ -216,7 +214,7 @@ namespace UnityEngine
 		};
 	}
 
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		readonly string className;
 		readonly Dictionary<string, object> fields = new Dictionary<string, object>();
@@ -231,7 +229,6 @@ namespace UnityEngine
 			if (method == "getMetrics" && target != null)
 				foreach (KeyValuePair<string, object> m in AndroidDisplay.metrics) target.fields[m.Key] = m.Value;
 		}
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
@@ -249,12 +246,7 @@ namespace UnityEngine.SocialPlatforms
 	{
 		public bool signedIn;
 		public string userName = "", id = "";
-		public bool authenticated { get; private set; }
-		public void Authenticate(Action<bool> callback)
-		{
-			authenticated = signedIn;
-			callback(signedIn);
-		}
+		public void Authenticate(Action<bool> callback) { callback(signedIn); }
 	}
 }
 

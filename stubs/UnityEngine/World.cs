@@ -95,7 +95,6 @@ namespace UnityEngine
 			if (!levels.ContainsKey(name)) { Debug.LogError("Level '" + name + "' couldn't be loaded"); return; }
 			pendingLevel = name;
 		}
-		internal static IEnumerable<string> LevelNames() { return levels.Keys; }
 
 		internal static void Register(GameObject g)
 		{
