@@ -14,8 +14,6 @@ public static partial class Levels
 
 	public static void Base()
 	{
-		World.executionOrder = new[] { typeof(globalSettings), typeof(invasion), typeof(downpour), typeof(gauntlet),
-			typeof(countdown), typeof(kingofthehill), typeof(tutorial), typeof(UICameraSetupScript), typeof(GlobalTargetManagerScript) };
 		Settings();
 
 		GameObject manager = Obj("GlobalManager");

@@ -16,6 +16,10 @@ public static partial class Levels
 
 	public static void Register()
 	{
+		// The project's script execution order: a mode's bounds exist before the HUD sizes the
+		// radar from them, and the HUD before the game state looks it up.
+		World.executionOrder = new[] { typeof(globalSettings), typeof(invasion), typeof(downpour), typeof(gauntlet),
+			typeof(countdown), typeof(kingofthehill), typeof(tutorial), typeof(UICameraSetupScript), typeof(GlobalTargetManagerScript) };
 		World.RegisterLevel(First, Start);
 		World.RegisterLevel("MainMenuScene", MainMenuScene);
 		World.RegisterLevel("Invasion", Invasion);
