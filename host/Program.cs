@@ -104,7 +104,8 @@ public static class Program
 		return (s.previousWin ? " - game won, score " : " - game lost, score ") + s.lastScore;
 	}
 
-	/// <summary>What a player sees: the menu's labels (a row's labels together), or the level's HUD, ship and targets.</summary>
+	/// <summary>What a player sees: the menu's labels (a row's labels together), or the level's HUD,
+	/// ship, tutorial text and targets.</summary>
 	public static string Status()
 	{
 		string level = World.loadedLevel;
@@ -121,6 +122,8 @@ public static class Program
 		GameObject ship = GameObject.Find("hoverShip");
 		if (ship != null) parts.Add("ship " + ship.transform.position);
 		GlobalTargetManagerScript manager = (GlobalTargetManagerScript)UnityEngine.Object.FindObjectOfType(typeof(GlobalTargetManagerScript));
+		tutorial lesson = (tutorial)UnityEngine.Object.FindObjectOfType(typeof(tutorial));
+		if (lesson != null && lesson.instructionSprite.text != "") parts.Add("\"" + lesson.instructionSprite.text.Replace("\n", " ") + "\"");
 		if (manager != null) parts.Add("targets " + typeof(GlobalTargetManagerScript).GetField("numTargets", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager));
 		return string.Join(", ", parts);
 	}
