@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 
 namespace UnityEngine
@@ -37,7 +38,6 @@ namespace UnityEngine
 		static string pendingLevel;
 		internal static int frame;
 		static bool building, prefabMode;
-		static List<GameObject> toAwake = new List<GameObject>();
 
 		/// <summary>Host side: the name of the level loaded last.</summary>
 		public static string loadedLevel;
@@ -47,7 +47,7 @@ namespace UnityEngine
 		/// <summary>Host side: empties the world and the engine's static state (for tests).</summary>
 		public static void Reset()
 		{
-			objects.Clear(); live.Clear(); coroutines.Clear(); pendingDestroys.Clear(); toAwake.Clear();
+			objects.Clear(); live.Clear(); coroutines.Clear(); pendingDestroys.Clear();
 			levels.Clear(); pendingLevel = null; loadedLevel = null; frame = 0; building = prefabMode = false;
 			LevelLoaded = null;
 			Physics.Reset(); Time.Reset(); Input.Reset(); Application.Reset();
@@ -197,12 +197,10 @@ namespace UnityEngine
 		{
 			Func<object, object> f;
 			if (calls.TryGetValue(m, out f)) return f;
-			var self = System.Linq.Expressions.Expression.Parameter(typeof(object));
-			var call = System.Linq.Expressions.Expression.Call(System.Linq.Expressions.Expression.Convert(self, m.DeclaringType), m);
-			System.Linq.Expressions.Expression body = m.ReturnType == typeof(void)
-				? (System.Linq.Expressions.Expression)System.Linq.Expressions.Expression.Block(call, System.Linq.Expressions.Expression.Constant(null))
-				: System.Linq.Expressions.Expression.Convert(call, typeof(object));
-			return calls[m] = System.Linq.Expressions.Expression.Lambda<Func<object, object>>(body, self).Compile();
+			ParameterExpression self = Expression.Parameter(typeof(object));
+			Expression call = Expression.Call(Expression.Convert(self, m.DeclaringType), m);
+			Expression body = m.ReturnType == typeof(void) ? Expression.Block(call, Expression.Constant(null)) : Expression.Convert(call, typeof(object));
+			return calls[m] = Expression.Lambda<Func<object, object>>(body, self).Compile();
 		}
 
 		static object Coerce(object arg, Type t)
