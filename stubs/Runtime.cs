@@ -5,10 +5,7 @@ using System.Collections;
 
 namespace Boo.Lang
 {
-	public interface ICallable
-	{
-		object Call(object[] args);
-	}
+	public interface ICallable { }
 }
 
 namespace Boo.Lang.Runtime

@@ -23,7 +23,7 @@ public static partial class Levels
 		ExplosionPool(manager);
 		Add<bonusPoolManager>(manager, p => p.prefabToPool = BonusPrefab());
 		Add<damagePoolManager>(manager, p => { p.totalPool = 10; p.prefabToPool = Prefab("damage", g => Add<damageFromPool>(g)).gameObject; });
-		Add<smallCubePoolManager>(manager, p => { p.totalPool = 20; p.highQualPrefab = p.lowQualPrefab = Prefab("smallCube", g => Add<MeshRenderer>(g)).gameObject; });
+		Add<smallCubePoolManager>(manager, p => { p.totalPool = 20; p.highQualPrefab = p.lowQualPrefab = BlankArt("smallCube").gameObject; });
 		Add<ingameLabelPoolManager>(manager, p => p.prefabToPool = Prefab("scoreLabel", g => { Add<exSpriteFont>(g); Add<Animation>(g); Add<scorePointSprite>(g); }));
 
 		Ship();
@@ -41,7 +41,7 @@ public static partial class Levels
 			u.damageBarPrefab = HudBar("damageBar", 20, 20);
 			u.bonusBarClipPrefab = HudBar("bonusBar", 20, 100);
 			u.quitButtonPrefab = Prefab("quitButton", g => { Add<exSprite>(g, s => { s.width = 128; s.height = 64; }); Add<exScreenPosition>(g, p => p.y = 360); });
-			u.radarBackgroundPrefab = Prefab("radarBackground", g => Add<MeshRenderer>(g)).gameObject;
+			u.radarBackgroundPrefab = BlankArt("radarBackground").gameObject;
 		});
 
 		Transform walls = Obj("Boundaries").transform;
@@ -82,7 +82,7 @@ public static partial class Levels
 			p.shieldMovementAnim = new AnimationClip();
 			p.leftEngine = Add<TrailRenderer>(Obj("leftEngine", new Vector3(-3, 41, -4), ship.transform)).transform;
 			p.rightEngine = Add<TrailRenderer>(Obj("rightEngine", new Vector3(3, 41, -4), ship.transform)).transform;
-			p.shadowPrefab = Prefab("shadow", g => Add<MeshRenderer>(g)).transform;
+			p.shadowPrefab = BlankArt("shadow");
 		});
 		Add<show_Moving_OnRadar>(ship, r => r.spritePrefab = BlipPrefab());
 
@@ -141,8 +141,8 @@ public static partial class Levels
 			Add<explosionFromPool>(e, x =>
 			{
 				x.flarePrefab = Prefab("flare", f => { f.transform.localScale = new Vector3(8, 8, 8); Add<MeshRenderer>(f); }).transform;
-				x.fragmentPrefab = Prefab("fragment", f => Add<MeshRenderer>(f)).transform;
-				x.shockwavePrefab = Prefab("shockwave", f => Add<MeshRenderer>(f)).transform;
+				x.fragmentPrefab = BlankArt("fragment");
+				x.shockwavePrefab = BlankArt("shockwave");
 			});
 		}));
 	}
