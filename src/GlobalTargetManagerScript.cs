@@ -419,7 +419,7 @@ public class GlobalTargetManagerScript : MonoBehaviour
 			yield return new WaitForSeconds(1f);
 			clockSecValue--;
 			// The byte wraps from 0 to 255 on decrement, which marks a minute borrow; a minute
-			// wrap to 255 means time ran out.
+			// wrap to 255 means time ran out, and the clock stands at 0:00.
 			if (clockSecValue == 255)
 			{
 				clockSecValue = 59;
@@ -427,6 +427,8 @@ public class GlobalTargetManagerScript : MonoBehaviour
 			}
 			if (clockMinValue == 255)
 			{
+				clockMinValue = 0;
+				clockSecValue = 0;
 				Debug.Log("Countdown expired...");
 				if (callbackScript != null)
 				{

@@ -80,15 +80,21 @@ public class ModeTests
 		Game.Run(5);
 		Assert.Single(EnemyTests.All<enemyBehaviourTrackPlayer>());
 
+		// The time runs out before the finish: the clock stands at 0:00 and gives no time bonus.
+		game.StopClock();
+		game.StartClockCountdown(0, 1);
+		Game.Run(2);
+		Assert.Equal("00:00", Game.Find<exSpriteFont>("HUD_ClockText").text);
 		ship.transform.position = new Vector3(1300, 41, 0);
 		Game.Run(0.1f);
 		Assert.False(Game.Find<inputDesktop>("inputControllers").enabled);
 		Game.Run(2);
-		Assert.Equal("02:50", Game.Find<exSpriteFont>("HUD_ClockText").text);
 		Assert.Equal("Gauntlet", World.loadedLevel);
 		Game.Run(0.6f);
 		Assert.Equal("MainMenuScene", World.loadedLevel);
 		Assert.True(Settings().previousWin);
+		Assert.Equal(0, Settings().gameClock);
+		Assert.DoesNotContain("Time remaining", Program.Status());
 	}
 
 	[Fact]
