@@ -77,6 +77,8 @@ public class targetManager : MonoBehaviour {
    public void Start() {
         if (!haveDoneStaticInit)
             DoStaticInit();
+        // Read again: DoStaticInit may have run in a pool's Awake, before the game state's Start.
+        difficulty = (int) (globalTargetManager.GetDifficultyModifier()+1);
         
         // Counted before anything else so OnDestroy's decrement stays balanced.
         referenceCount++;

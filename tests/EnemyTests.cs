@@ -181,15 +181,11 @@ public class EnemyTests
 		Assert.True(point.TrackerAvailable);
 	}
 
-	/// <summary>The pools' DoStaticInit message also reaches targetManager on the pooled missiles at
-	/// Awake, before the game state has its difficulty; redone here after Start, as a first target's
-	/// Start would do.</summary>
 	[Fact]
 	public void TargetsTakeHitPointsTimesDifficultyAndDieOnce()
 	{
 		Load("Invasion", 2);
 		GlobalTargetManagerScript game = Manager();
-		GameObject.Find("Turret0").GetComponent<targetManager>().DoStaticInit();
 		targetManager turret = Spawn(Enemies.Turret(), new Vector3(0, 8, 900)).GetComponent<targetManager>();
 		int targets = game.GetNumTargets();
 		Game.Run(0.1f);
