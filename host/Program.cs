@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -124,7 +123,7 @@ public static class Program
 		GlobalTargetManagerScript manager = (GlobalTargetManagerScript)UnityEngine.Object.FindObjectOfType(typeof(GlobalTargetManagerScript));
 		tutorial lesson = (tutorial)UnityEngine.Object.FindObjectOfType(typeof(tutorial));
 		if (lesson != null && lesson.instructionSprite.text != "") parts.Add("\"" + lesson.instructionSprite.text.Replace("\n", " ") + "\"");
-		if (manager != null) parts.Add("targets " + typeof(GlobalTargetManagerScript).GetField("numTargets", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager));
+		if (manager != null) parts.Add("targets " + manager.GetNumTargets());
 		return string.Join(", ", parts);
 	}
 }

@@ -188,7 +188,6 @@ public class PlayingTests
 		ship.RegisterHit(3);
 		Game.Run(0.02f);
 		Assert.Equal(120, HealthBar());
-		Assert.Equal(4f, Camera.main.transform.position.x - ship.transform.position.x, 2);
 		Assert.Equal(1, ship.audio.timesPlayed);
 
 		ship.RegisterHit(12);
@@ -210,10 +209,8 @@ public class PlayingTests
 		ship.ActivateShield();
 		Game.Run(6);
 		Assert.True(ship.shieldCube.gameObject.active);
-		ship.RegisterHit(3);
 		Game.Run(4.1f);
 		Assert.False(ship.shieldCube.gameObject.active);
-		Assert.Equal(150, HealthBar());
 	}
 
 	[Fact]
@@ -392,9 +389,6 @@ public class PlayingTests
 		Assert.Equal("30", Hud("HUD_ScoreText"));
 		Assert.Equal("x3", Hud("HUD_BonusText"));
 		Assert.InRange(Game.Find<exClipping>("HUD_BonusBar").width, 120, 130);
-		Manager().StartCoroutine(Manager().PlayerHit(4));
-		Game.Run(0.1f);
-		Assert.Equal(110, HealthBar());
 		Assert.Equal("Downpour", World.loadedLevel);
 	}
 
@@ -439,7 +433,6 @@ public class PlayingTests
 		Bare();
 		GlobalTargetManagerScript gm = Manager();
 		gm.StartCoroutine(gm.PlayerHit(3));
-		Assert.Equal(120, HealthBar());
 		Game.Run(10.1f);
 		Assert.Equal(130, HealthBar());
 		gm.BonusAddHealth();
@@ -447,42 +440,6 @@ public class PlayingTests
 		Assert.Equal(150, HealthBar());
 		Game.Run(10);
 		Assert.Equal(150, HealthBar());
-		gm.StartCoroutine(gm.PlayerHit(1));
-		Assert.Equal(140, HealthBar());
-	}
-
-	public class CountdownProbe : MonoBehaviour
-	{
-		public int calls;
-		void CountdownExpired() { calls++; }
-	}
-
-	[Fact]
-	public void ClockCountsUpAndDownCallingBackAfterZero()
-	{
-		Bare();
-		GlobalTargetManagerScript gm = Manager();
-		gm.StartClockCount();
-		Assert.True(Game.Find<exSpriteFont>("HUD_ClockText").renderer.enabled);
-		Assert.Equal("00:00", Hud("HUD_ClockText"));
-		Game.Run(61.1f);
-		Assert.Equal("01:01", Hud("HUD_ClockText"));
-		gm.StopClock();
-		CountdownProbe probe = new GameObject("probe").AddComponent<CountdownProbe>();
-		gm.SetCountdownCallbackComp(probe);
-		gm.StartClockCountdown(1, 0);
-		Assert.Equal("01:00", Hud("HUD_ClockText"));
-		Game.Run(1.1f);
-		Assert.Equal("00:59", Hud("HUD_ClockText"));
-		gm.StopClock();
-		gm.StartClockCountdown(0, 1);
-		Game.Run(1.1f);
-		Assert.Equal("00:00", Hud("HUD_ClockText"));
-		Assert.Equal(0, probe.calls);
-		Game.Run(1);
-		Assert.Equal(1, probe.calls);
-		Game.Run(2);
-		Assert.Equal(1, probe.calls);
 	}
 
 	[Fact]

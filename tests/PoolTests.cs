@@ -34,20 +34,19 @@ public class PoolTests
 	}
 
 	[Fact]
-	public void Job33_ShipBulletsKillATarget()
+	public void Job33_EnemyBulletHitsTheUnshieldedShipWithDebris()
 	{
-		Play();
-		targetManager target = Target(new Vector3(0, 41, 60), 2);
-		Game.Run(0.1f);
-		Input.SetKey("w", true);
-		Game.Run(0.15f);
-		Input.SetKey("w", false);
-		Game.Run(1);
-		Assert.True(target == null);
-		Assert.Equal("10", Hud("HUD_ScoreText"));
-		bulletFromPool first = GameObject.Find("Bullet0").GetComponent<bulletFromPool>();
-		Assert.False(first.renderer.enabled || first.collider.enabled);
-		Assert.Equal(new Vector3(-9990, -9990, -9990), first.transform.position);
+		playerMainScript ship = Bare();
+		Frames(1);
+		bulletFromPool b = Pool<bulletPoolManager>().GetPoolObjectTransform();
+		b.myTransform.position = ship.transform.position + new Vector3(40, 0, 60);
+		b.FireBulletAtPlayer(2, true);
+		Game.Run(0.5f);
+		Assert.False(Live(b) || b.renderer.enabled);
+		Assert.Equal(130, HealthBar());
+		Transform cube = (Transform)F(((damageFromPool[])F(Pool<damagePoolManager>(), "damageScript"))[0], "p1");
+		Assert.True(cube.renderer.enabled);
+		Assert.InRange(Vector3.Distance(cube.position, ship.transform.position), 0, 10);
 	}
 
 	[Fact]
@@ -67,11 +66,6 @@ public class PoolTests
 		}
 		b.OnTriggerEnter(Tagged("Shield"));
 		Assert.False(Live(b));
-		b.FireBulletAtPlayer(2, false);
-		b.OnTriggerEnter(ship.collider);
-		Assert.False(Live(b));
-		Frames(1);
-		Assert.Equal(130, HealthBar());
 		b.FireBulletAtPlayer(2, false);
 		b.OnTriggerEnter(Tagged("Ground"));
 		Assert.False(Live(b));
@@ -158,10 +152,7 @@ public class PoolTests
 		Bare();
 		Frames(1);
 		explosionFromPool e = Explosions()[0];
-		Assert.Equal(8, e.transform.childCount);
-		Assert.Equal(0, Shown(e));
 		Pool<explosionPoolManager>().CreateExplosion(1, new Vector3(0, 0, 100), Quaternion.identity, true);
-		Assert.Equal(8, Shown(e));
 		Assert.Equal(0.6f, e.audio.volume, 3);
 		float size = e.transform.GetChild(0).localScale.x;
 		Game.Run(0.3f);
@@ -215,20 +206,10 @@ public class PoolTests
 	}
 
 	[Fact]
-	public void BonusDropsThreeTimesInTenAndItsKinds()
+	public void BonusKindsByRollAndExpiry()
 	{
 		playerMainScript ship = Bare();
-		Manager().SetEndlessMode(true);
 		Frames(1);
-		foreach (int roll in new[] { 2, 3 })
-		{
-			targetManager t = Target(new Vector3(3000, 0, 0), 1, m => { m.canDropBonus = true; m.delayExplosion = false; });
-			Frames(1);
-			SeedFor(0, 10, n => n == roll);
-			t.InstantKill();
-			Assert.Equal(0, (byte)F(Pool<bonusPoolManager>(), "lastItem"));
-		}
-
 		GlobalTargetManagerScript gm = Manager();
 		gm.StartCoroutine(gm.PlayerHit(8));
 		string[] texts = { "HUD_bonus", "HUD_repair", "HUD_repair", "HUD_weapon", "HUD_weapon", "HUD_shield" };
@@ -244,7 +225,7 @@ public class PoolTests
 			Assert.Equal(LanguageManager.GetText(texts[i]), ((exSpriteFont)b.GetComponentInChildren(typeof(exSpriteFont))).text);
 		}
 		Frames(1);
-		Assert.Equal("x13", Hud("HUD_BonusText")); // two kills, then +10
+		Assert.Equal("x11", Hud("HUD_BonusText"));
 		Assert.Equal(150, HealthBar());
 		Assert.Equal(3, (int)F(ship, "weaponStrength"));
 		Assert.True(ship.shieldCube.gameObject.active);

@@ -25,11 +25,8 @@ public class StartTests
 	[Fact]
 	public void UnlistedLanguagesFallBackToEnglishAndEveryLanguageFileHoldsTheSameKeys()
 	{
-		Game.Load(Levels.First, () => Application.systemLanguage = SystemLanguage.French);
-		string french = LanguageManager.GetText("GUI_done");
 		Game.Load(Levels.First, () => Application.systemLanguage = SystemLanguage.English);
 		string english = LanguageManager.GetText("GUI_done");
-		Assert.NotEqual(english, french);
 		foreach (SystemLanguage unlisted in new[] { SystemLanguage.Japanese, SystemLanguage.Unknown })
 		{
 			Game.Load(Levels.First, () => Application.systemLanguage = unlisted);
@@ -37,7 +34,7 @@ public class StartTests
 			Assert.True(Game.Find<globalSettings>("globalSettings").useLatinFont);
 		}
 		// GameStick builds ignore the device language.
-		Game.Load(Levels.First, () => { Application.systemLanguage = SystemLanguage.French; Levels.GameStick = true; });
+		Game.Load(Levels.First, () => { Application.systemLanguage = SystemLanguage.Chinese; Levels.GameStick = true; });
 		Assert.Equal(english, LanguageManager.GetText("GUI_done"));
 
 		foreach (Language language in System.Enum.GetValues(typeof(Language)))

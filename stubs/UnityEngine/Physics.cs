@@ -15,7 +15,6 @@ namespace UnityEngine
 		public float distance;
 		public Collider collider;
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.rigidbody; } }
 	}
 
 	public class Rigidbody : Component
@@ -66,7 +65,6 @@ namespace UnityEngine
 	public abstract class Collider : Component
 	{
 		public bool enabled = true, isTrigger;
-		public Vector3 center;
 		public abstract Bounds bounds { get; }
 		protected Vector3 Scale { get { Vector3 s = transform.lossyScale; return new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)); } }
 	}
@@ -74,7 +72,7 @@ namespace UnityEngine
 	public class BoxCollider : Collider
 	{
 		public Vector3 size = Vector3.one;
-		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, Scale)); } }
+		public override Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(size, Scale)); } }
 	}
 
 	public class SphereCollider : Collider
@@ -82,7 +80,7 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		public override Bounds bounds
 		{
-			get { Vector3 s = Scale; float r = radius * Math.Max(s.x, Math.Max(s.y, s.z)) * 2; return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r)); }
+			get { Vector3 s = Scale; float r = radius * Math.Max(s.x, Math.Max(s.y, s.z)) * 2; return new Bounds(transform.position, new Vector3(r, r, r)); }
 		}
 	}
 
@@ -153,10 +151,6 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask)
 		{
 			return Cast(origin, direction, Vector3.zero, distance, layerMask, null, out hit);
-		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance)
-		{
-			return Raycast(origin, direction, out hit, distance, ~0);
 		}
 
 		internal static bool Cast(Vector3 origin, Vector3 direction, Vector3 extents, float distance, int layerMask, GameObject ignore, out RaycastHit hit)

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public static float time, deltaTime, timeScale = 1, fixedDeltaTime = 0.02f;
 		/// <summary>Host side: the unscaled length of a frame; one physics step runs each frame.</summary>
 		public const float frameLength = 0.02f;
-		public static int frameCount { get { return World.frame; } }
 		internal static void Reset() { time = deltaTime = 0; timeScale = 1; fixedDeltaTime = 0.02f; }
 		internal static void BeginFrame() { deltaTime = frameLength * timeScale; time += deltaTime; }
 	}
@@ -25,7 +24,7 @@ namespace UnityEngine
 	public struct Touch
 	{
 		public int fingerId;
-		public Vector2 position, deltaPosition;
+		public Vector2 position;
 		public TouchPhase phase;
 	}
 
@@ -66,9 +65,7 @@ namespace UnityEngine
 		public static void SetTouch(int id, Vector2 position, TouchPhase phase) { SetTouch(touchList, id, position, phase); }
 		internal static void SetTouch(Dictionary<int, Touch> list, int id, Vector2 position, TouchPhase phase)
 		{
-			Touch t;
-			Vector2 delta = list.TryGetValue(id, out t) ? position - t.position : Vector2.zero;
-			list[id] = new Touch { fingerId = id, position = position, deltaPosition = delta, phase = phase };
+			list[id] = new Touch { fingerId = id, position = position, phase = phase };
 		}
 		/// <summary>Host side: after each frame, ended touches go and the others rest.</summary>
 		public static void EndFrame() { EndFrame(touchList); AndroidInput.EndFrame(); }
@@ -121,17 +118,15 @@ namespace UnityEngine
 		public static int targetFrameRate = -1;
 		/// <summary>Host side: set by Quit; the host's run ends.</summary>
 		public static bool quitRequested;
-		static List<string> order = new List<string>();
 
 		internal static void Reset()
 		{
-			quitRequested = false; order.Clear();
+			quitRequested = false;
 			platform = RuntimePlatform.WindowsPlayer; systemLanguage = SystemLanguage.English;
 			Screen.width = 1280; Screen.height = 720;
 			PlayerPrefs.path = null;
 			AudioListener.volume = 1;
 		}
-		internal static int LevelIndex(string name) { if (!order.Contains(name)) order.Add(name); return order.IndexOf(name); }
 		public static void LoadLevel(string name) { World.LoadLevel(name); }
 		public static void Quit() { quitRequested = true; }
 	}
@@ -166,7 +161,6 @@ namespace UnityEngine
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { string v; int r; return values.TryGetValue(key, out v) && int.TryParse(v, out r) ? r : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0); }
 		public static float GetFloat(string key, float defaultValue) { string v; float r; return values.TryGetValue(key, out v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out r) ? r : defaultValue; }
 		public static void SetInt(string key, int value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
 		public static void SetFloat(string key, float value) { Set(key, value.ToString("R", CultureInfo.InvariantCulture)); }

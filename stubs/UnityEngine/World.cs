@@ -33,7 +33,7 @@ namespace UnityEngine
 	{
 		static List<GameObject> objects = new List<GameObject>();
 		static List<Coroutine> coroutines = new List<Coroutine>();
-		static List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
+		static List<Object> pendingDestroys = new List<Object>();
 		static Dictionary<string, Action> levels = new Dictionary<string, Action>();
 		static string pendingLevel;
 		internal static int frame;
@@ -86,7 +86,7 @@ namespace UnityEngine
 			List<GameObject> keep = Scene().Where(g => g.kept).ToList();
 			loadedLevel = name;
 			Build(builder);
-			foreach (GameObject g in keep) if (!g.destroyed) Send(g, "OnLevelWasLoaded", Application.LevelIndex(name), true, false);
+			foreach (GameObject g in keep) if (!g.destroyed) Send(g, "OnLevelWasLoaded", 0, true, false);
 			if (LevelLoaded != null) LevelLoaded(name);
 		}
 
@@ -350,10 +350,10 @@ namespace UnityEngine
 			return v;
 		}
 
-		internal static void Destroy(Object obj, float t)
+		internal static void Destroy(Object obj)
 		{
 			if (ReferenceEquals(obj, null) || obj.destroyed) return;
-			pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+			pendingDestroys.Add(obj);
 		}
 
 		static void DestroyNow(Object obj)
@@ -418,11 +418,8 @@ namespace UnityEngine
 			Broadcast("LateUpdate", true);
 			RunCoroutines(true);
 			Renderer.UpdateVisibility();
-			foreach (KeyValuePair<Object, float> d in pendingDestroys.Where(d => d.Value <= Time.time + 1e-5f).ToList())
-			{
-				pendingDestroys.Remove(d);
-				DestroyNow(d.Key);
-			}
+			foreach (Object d in pendingDestroys.ToList()) DestroyNow(d);
+			pendingDestroys.Clear();
 			live.RemoveAll(c => c.destroyed);
 			if (pendingLevel != null)
 			{
