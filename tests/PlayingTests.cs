@@ -504,11 +504,13 @@ public class PlayingTests
 		GameObject blip = (GameObject)Game.Field(ship.GetComponent<show_Moving_OnRadar>(), "radarBlip");
 		Assert.Equal(hud.ScreenToWorldPoint(new Vector3(1128 + 540 / 20f * 3, 568 + 240 / 20f * 3, hud.nearClipPlane + 10)), blip.transform.position);
 		Assert.Equal(new Vector2(3, 3), blip.GetComponent<exSprite>().scale);
-		show_Static_OnRadar post = null;
-		World.Build(() => post = Levels.Add<show_Static_OnRadar>(Levels.Obj("post", new Vector3(200, 0, 100)), r => r.spritePrefab = Levels.BlipPrefab()));
+		// Invasion's radar: 194 px (1730 units / 20 x 2.25) at 1066, 506; a turret's static blip by its x and z.
+		Play("Invasion", () => globalSettings.screenDensityScaling = 2);
 		Frames(1);
-		blip = (GameObject)Game.Field(post, "radarBlip");
-		Assert.Equal(hud.ScreenToWorldPoint(new Vector3(1128 + 640 / 20f * 3, 568 + 540 / 20f * 3, hud.nearClipPlane + 40)), blip.transform.position);
+		Transform turret = GameObject.Find("Turret0").transform;
+		blip = (GameObject)Game.Field(turret.GetComponent<show_Static_OnRadar>(), "radarBlip");
+		hud = Game.Find<Camera>("UICamera");
+		Assert.Equal(hud.ScreenToWorldPoint(new Vector3(1066 + (865 + turret.position.x) / 20 * 2.25f, 506 + (865 + turret.position.z) / 20 * 2.25f, hud.nearClipPlane + 40)), blip.transform.position);
 	}
 
 	[Fact]

@@ -86,7 +86,7 @@ public static class Enemies
 	{
 		return Prefab("SeedShip", g =>
 		{
-			Target(g, 12, 5, 300, true);
+			Target(g, 12, 5, 300, true, true);
 			foreach (int side in new[] { -1, 1 })
 			{
 				GameObject zone = Obj(side < 0 ? "leftEscortZone" : "rightEscortZone", g.transform);
@@ -124,8 +124,9 @@ public static class Enemies
 
 	// ---- shared parts ----
 
-	/// <summary>Tag, solid box, renderer, kinematic body (the ground sweeps need one) and targetManager.</summary>
-	static void Target(GameObject g, float size, int hitPoints, int score, bool behaviour)
+	/// <summary>Tag, solid box, renderer, kinematic body (the ground sweeps need one), targetManager
+	/// and the radar blip: static for a ground target, moving for a flyer.</summary>
+	static void Target(GameObject g, float size, int hitPoints, int score, bool behaviour, bool flying = false)
 	{
 		g.tag = "EnemyTarget";
 		g.transform.localScale = new Vector3(size, size, size);
@@ -141,13 +142,15 @@ public static class Enemies
 			t.isGroundBased = true;
 			t.hasBehaviourToStop = behaviour;
 		});
+		if (flying) Add<show_Moving_OnRadar>(g, r => r.spritePrefab = BlipPrefab());
+		else Add<show_Static_OnRadar>(g, r => r.spritePrefab = BlipPrefab());
 	}
 
 	/// <summary>A flying target shooting at the ship, hovering over the terrain once the ship is near,
 	/// with its two engines (animation and trail).</summary>
 	static Transform[] Flyer(GameObject g, int hitPoints, int score)
 	{
-		Target(g, 6, hitPoints, score, true);
+		Target(g, 6, hitPoints, score, true, true);
 		g.GetComponent<targetManager>().isGroundBased = false;
 		Add<hoverOverTerrain>(g, h => h.shadowPrefab = Shadow());
 		Add<enemyBehaviourShootAtPlayer>(g);
