@@ -26,7 +26,7 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return World.Instantiate(original, position, rotation); }
 		public static void Destroy(Object obj) { World.Destroy(obj); }
 		public static void DontDestroyOnLoad(Object obj) { World.DontDestroyOnLoad(obj); }
-		public static Object FindObjectOfType(Type type) { return World.FindObjectsOfType(type).FirstOrDefault(); }
+		public static Object FindObjectOfType(Type type) { return World.Active<Component>().FirstOrDefault(type.IsInstanceOfType); }
 	}
 
 	public sealed class GameObject : Object
@@ -76,7 +76,6 @@ namespace UnityEngine
 		}
 		public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c)).ToArray(); }
 
-		public bool CompareTag(string t) { return tag == t; }
 		public void SendMessage(string methodName) { World.Send(this, methodName, null, false); }
 		public void SendMessage(string methodName, object value) { World.Send(this, methodName, value, true); }
 
@@ -192,12 +191,7 @@ namespace UnityEngine
 
 		public void Translate(Vector3 t) { Translate(t, Space.Self); }
 		public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.Self ? rotation * t : t; }
-		public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
-		public void Rotate(Vector3 euler, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(euler);
-			if (relativeTo == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
-		}
+		public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 		public void LookAt(Transform target) { LookAt(target.position); }
 		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }

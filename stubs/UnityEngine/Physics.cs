@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Acceleration, Impulse }
 
 	public struct RaycastHit
 	{
@@ -32,8 +32,7 @@ namespace UnityEngine
 			{
 				case ForceMode.Force: velocity += force * (dt / mass); break;
 				case ForceMode.Acceleration: velocity += force * dt; break;
-				case ForceMode.Impulse: velocity += force / mass; break;
-				default: velocity += force; break;
+				default: velocity += force / mass; break;
 			}
 		}
 		public void AddRelativeForce(Vector3 force) { AddForce(transform.rotation * force); }

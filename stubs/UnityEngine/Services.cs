@@ -19,7 +19,7 @@ namespace UnityEngine
 		internal static void BeginFrame() { deltaTime = frameLength * timeScale; time += deltaTime; }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
 
 	public struct Touch
 	{
@@ -28,7 +28,7 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
-	public enum KeyCode { None, A, B, Q, Escape, Home, Menu, LeftArrow, RightArrow }
+	public enum KeyCode { A, B, Q, Escape, Home, Menu, LeftArrow, RightArrow }
 
 	public static class Input
 	{
@@ -73,7 +73,7 @@ namespace UnityEngine
 		{
 			foreach (Touch t in list.Values.ToList())
 			{
-				if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) list.Remove(t.fingerId);
+				if (t.phase == TouchPhase.Ended) list.Remove(t.fingerId);
 				else if (t.phase != TouchPhase.Stationary) list[t.fingerId] = new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Stationary };
 			}
 		}
@@ -107,7 +107,7 @@ namespace UnityEngine
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
+	public enum RuntimePlatform { OSXEditor, WindowsPlayer, IPhonePlayer, Android }
 	public enum SystemLanguage { Chinese, English, French, German, Italian, Japanese, Portuguese, Russian, Spanish, Unknown }
 
 	public static class Application

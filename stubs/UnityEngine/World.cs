@@ -113,7 +113,6 @@ namespace UnityEngine
 
 		/// <summary>Active objects of the scene, prefabs and destroyed ones left out.</summary>
 		public static IEnumerable<GameObject> Scene() { return objects.Where(g => g.inScene && !g.destroyed && g.activeInHierarchy); }
-		internal static IEnumerable<Component> FindObjectsOfType(Type t) { return live.Where(c => t.IsInstanceOfType(c) && !c.destroyed && c.go.activeInHierarchy); }
 		internal static IEnumerable<T> Active<T>() where T : Component { return live.OfType<T>().Where(c => !c.destroyed && c.go.activeInHierarchy); }
 
 		static IEnumerable<GameObject> Hierarchy(GameObject g) { return new[] { g }.Concat(g.transform.children.SelectMany(c => Hierarchy(c.gameObject))); }
@@ -418,8 +417,9 @@ namespace UnityEngine
 			Broadcast("LateUpdate", true);
 			RunCoroutines(true);
 			Renderer.UpdateVisibility();
-			foreach (Object d in pendingDestroys.ToList()) DestroyNow(d);
+			List<Object> doomed = pendingDestroys.ToList();
 			pendingDestroys.Clear();
+			foreach (Object d in doomed) DestroyNow(d);
 			live.RemoveAll(c => c.destroyed);
 			if (pendingLevel != null)
 			{
