@@ -112,6 +112,8 @@ public class bonusFromPool : MonoBehaviour
 				break;
 		}
 		
+		// Stops an earlier life's timers, so they cannot park or move this reuse.
+		StopAllCoroutines();
 		// Clears the flag so ObjectExpired works again on this reuse.
 		objectHitOrExpired = false;
 		myRenderer.enabled = true;
@@ -179,9 +181,9 @@ public class bonusFromPool : MonoBehaviour
 			
 			myLabel.enabled = true;
 			myLabel.animation.Play();
-			// The collider stays on until ObjectExpired, so the player touching it again in the
-			// delay applies the bonus again.
+			// The collider goes off at once, so touching it again in the delay applies nothing.
 			myRenderer.enabled = false;
+			myCollider.enabled = false;
 			if (useHighQual) light.enabled = false;
 			yield return new WaitForSeconds(1.5f);
 			ObjectExpired();

@@ -58,8 +58,9 @@ public class damageFromPool : MonoBehaviour
 		p1rend.enabled = true;
 		p3rend.enabled = true;
 		
-		// A repeat hit inside the second starts a second timer, and the first one hides the cubes
+		// A repeat hit inside the second restarts the timer, so an earlier one cannot hide the cubes
 		// early.
+		StopCoroutine("SelfExpire");
 		StartCoroutine("SelfExpire");
 		this.enabled = true;
 	}

@@ -83,8 +83,8 @@ public class explosionFromPool : MonoBehaviour
 		startFlare = (byte)flareExtraStart;
 		
 		
-		// numFlares is an end index, not a count: 16 means flares 8..15 exist, while 8 means the
-		// creation loop in Start makes none.
+		// numFlares is an end index, not a count: 16 means flares 8..15 exist. Without details
+		// their start and movement vectors stay zero, so the flares shrink in place.
 		if (useUltra)
 		{
 			numFlares = (byte)flareExtraEnd;
@@ -97,7 +97,7 @@ public class explosionFromPool : MonoBehaviour
 		}
 		else
 		{
-			numFlares = (byte)flareExtraStart;
+			numFlares = (byte)flareExtraEnd;
 			numFrags = 0;
 		}
 		
@@ -157,6 +157,7 @@ public class explosionFromPool : MonoBehaviour
 		trans = new Transform[numFlares + numFrags];
 		rend = new Renderer[numFlares + numFrags];
 		movementVec = new Vector3[numFlares + numFrags];
+		totalElements = (byte)(numFlares + numFrags);
 		
 		byte i;
 		for (i = startFlare; i < numFlares; i++)
@@ -171,7 +172,7 @@ public class explosionFromPool : MonoBehaviour
 			rend[i].enabled = false;
 		}
 		
-		if (useUltra && useDetails) {
+		if (useUltra) {
 			for (i = (byte)FRAG_START; i < FRAG_END; i++)
 			{
 				flares[i]= (Transform)Instantiate(fragmentPrefab, myTransform.position, myTransform.rotation);
@@ -193,7 +194,7 @@ public class explosionFromPool : MonoBehaviour
 		// Every flare shares one prefab, so the first real flare supplies the base scale that
 		// explodeSize multiplies later.
 		origFlareScale = flares[startFlare].localScale;
-		if (useUltra && useDetails) origFragScale = flares[FRAG_START].localScale;
+		if (useUltra) origFragScale = flares[FRAG_START].localScale;
 		if (useUltra) shockwaveOrigScale = shockwave.localScale;
 		
 		movementVec[0] = new Vector3( -3.45f, 3.25f, -3.45f );
@@ -337,8 +338,8 @@ public class explosionFromPool : MonoBehaviour
 		
 		myTransform.position = offscreenVec;
 		byte i;
-		// totalElements is set to 24 (ultra, large) or 16 (large silent) and otherwise keeps the
-		// value from an earlier explosion, or 0 before any large one.
+		// totalElements starts at the array length (16, or 24 in ultra mode); a large silent blast
+		// sets 16, an ultra large one 24.
 		for (i= startFlare; i < totalElements; i++)
 		{
 			trans[i].position = offscreenVec;
@@ -425,8 +426,8 @@ public class explosionFromPool : MonoBehaviour
 			
 			enabled = true;
 			
-			// Earlier SelfExpire coroutines are not stopped, so when an object is reused an older
-			// timer can end the new explosion early.
+			// Stops the timer of an earlier use, so it cannot end the new explosion early.
+			StopCoroutine("SelfExpire");
 			StartCoroutine("SelfExpire");
 			// explodeSize 0..1 maps to volume 0..0.6. For example, 0.5 gives 0.3, and sizes above
 			// 1 clamp to 0.6.
@@ -469,6 +470,7 @@ public class explosionFromPool : MonoBehaviour
 			sizeDecay = 10;
 			moveDecay = 1.2f;		
 			enabled = true;
+			StopCoroutine("SelfExpire");
 			StartCoroutine("SelfExpire");
 		}
 		catch ( System.Exception )

@@ -140,6 +140,7 @@ public class missileFromPool : MonoBehaviour {
 			return;
 		}
 		objectHitOrExpired = true;
+		StopCoroutine("SelfExpire");
 
 		if(myTrail){
 			myTrail.enabled = false;

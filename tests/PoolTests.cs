@@ -165,7 +165,7 @@ public class PoolTests
 	[Fact]
 	public void ExplosionElementsByQualitySizeAndSound()
 	{
-		foreach (int quality in new[] { 1, 4 })
+		foreach (int quality in new[] { 0, 1, 4 })
 		{
 			Bare(() => PlayerPrefs.SetInt("prefsQuality", quality));
 			Frames(1);
