@@ -434,6 +434,10 @@ public class GlobalTargetManagerScript : MonoBehaviour
 				{
 					callbackScript.SendMessage("CountdownExpired");
 				}
+				if (countdownCallback != null)
+				{
+					countdownCallback.Call(new object[0]);
+				}
 				countdownActive = false;
 			}
 			if (!countdownActive)

@@ -47,10 +47,9 @@ public class UICameraSetupScript : MonoBehaviour {
 		radarSizeX = (int)(((targetsManager.gameBoundsRight * 2) / 20) * radarScaling);
 		radarSizeY = (int)(((targetsManager.gameBoundsTop * 2) / 20) * radarScaling);
 
-		// Keeps a 20 px margin from the right and top edges. It uses the display resolution, which
-		// can differ from the window size.
-		radarBaseX = Screen.currentResolution.width - radarSizeX - 20;
-		radarBaseY = Screen.currentResolution.height - radarSizeY - 20;
+		// Keeps a 20 px margin from the right and top edges of the screen the HUD camera renders.
+		radarBaseX = Screen.width - radarSizeX - 20;
+		radarBaseY = Screen.height - radarSizeY - 20;
 
 		// Moves the origin back 4 px to leave room for the 8 px border that Start adds to the
 		// background.

@@ -62,6 +62,7 @@ public class inputGamestick : MonoBehaviour {
         // Have to do by hand at same time as pausing for back button
         if (Time.timeScale == 0 && (Input.GetKey(KeyCode.Home) || Input.GetKey(KeyCode.Escape) || Input.GetKey(KeyCode.Menu))) {
             Time.timeScale = 1;
+            Time.fixedDeltaTime = initialFixedTime;
             globalManager.GameLost();            
         }
 

@@ -58,7 +58,7 @@ public class inputPlatformHandler : MonoBehaviour {
             }
             
             // Override if using custom gamestick.
-            if (globSettings.BUILD_FLAG_GAMESTICK)
+            if (globSettings != null && globSettings.BUILD_FLAG_GAMESTICK)
             {
                 zeemoteControls.enabled = false;
                 gamestickControls.enabled = true;

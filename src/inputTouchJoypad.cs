@@ -61,15 +61,14 @@ public class inputTouchJoypad : MonoBehaviour {
         leftPad.GetComponent<exSprite>().scale = new Vector2(pad, pad);
         rightPad.GetComponent<exSprite>().scale = new Vector2(pad, pad);
 
-        // Uses the display resolution rather than Screen.width, so both must match for the halves
-        // to split at the right place.
-        screenCentre = Screen.currentResolution.width/2;
+        // Touch positions are in screen pixels, so the halves split at half of Screen.width.
+        screenCentre = Screen.width/2;
       
         // An 80 px margin keeps the pad sprites from being placed too near a screen edge.
         leftGutter = 80;
-        rightGutter = Screen.currentResolution.width-leftGutter;
+        rightGutter = Screen.width-leftGutter;
         topGutter = leftGutter;
-        bottomGutter = Screen.currentResolution.height-topGutter;
+        bottomGutter = Screen.height-topGutter;
         
         control = (playerMainScript) GameObject.FindWithTag("Player").GetComponent(typeof(playerMainScript));
         leftPadSpritePos = (exScreenPosition) leftPad.GetComponent(typeof(exScreenPosition));
@@ -154,10 +153,10 @@ public class inputTouchJoypad : MonoBehaviour {
                     }
                 }
             }
-            else if (ua.phase == TouchPhase.Ended) {
+            else if (ua.phase == TouchPhase.Ended || ua.phase == TouchPhase.Canceled) {
                 if (ua.fingerId == leftId) {
                     leftId = -1;
-                    // Called with an Ended touch only to hide the pad and zero the stick.
+                    // Called with an Ended or Canceled touch only to hide the pad and zero the stick.
                     SetLeftStick(ua);
                 }
                 else if (ua.fingerId == rightId) {
@@ -203,7 +202,7 @@ public class inputTouchJoypad : MonoBehaviour {
         if (stickInfo.phase == TouchPhase.Began) {
             SetLeftSprites(stickInfo.position);
         }
-        else if (stickInfo.phase == TouchPhase.Ended) {
+        else if (stickInfo.phase == TouchPhase.Ended || stickInfo.phase == TouchPhase.Canceled) {
             // Release UI elements, so they are no-longer touch-captured
             leftPad.active = false;
             
@@ -235,7 +234,7 @@ public class inputTouchJoypad : MonoBehaviour {
         if (stickInfo.phase == TouchPhase.Began) {
             SetRightSprites(stickInfo.position);
         }
-        else if (stickInfo.phase == TouchPhase.Ended) {
+        else if (stickInfo.phase == TouchPhase.Ended || stickInfo.phase == TouchPhase.Canceled) {
             // Release UI elements, so they are no-longer touch-captured
             rightPad.active = false;
             stickB = Vector2.zero;

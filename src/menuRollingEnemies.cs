@@ -92,6 +92,7 @@ public class menuRollingEnemies : MonoBehaviour {
             // Loops over the whole array, including the null entries of the unfilled half.
             for (int i = 0; i < ships.Length; i++)
                 Destroy(ships[i]);
+            ships = new GameObject[0];
         }
 	}
 	

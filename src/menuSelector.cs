@@ -275,10 +275,10 @@ public class menuSelector : MonoBehaviour
 			{
 				// The loop walks from the bottom rank up, so the last match is the highest rank
 				// the score reaches. With the table 900,700,500,300,100 and a score of 600, it
-				// ends at rank 2. A score equal to an entry counts as reaching it.
+				// ends at rank 2. A score equal to an entry ranks below it, where the sort inserts it.
 				for(loop = numHighScores - 1; loop >= 0; loop--)
 				{
-					if(score >= scoreTable[modeSelected, loop])
+					if(score > scoreTable[modeSelected, loop])
 					{
 						playerScoreInTable = loop;
 					}
@@ -696,6 +696,7 @@ public class menuSelector : MonoBehaviour
 		if(modeSelected == modeMax - 1)
 		{
 			SELF.GameDiffSelected();
+			return;
 		}
 		
 		gs_activeScreen = SCREEN_SELECT_DIFF;

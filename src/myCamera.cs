@@ -83,7 +83,7 @@ public class myCamera : MonoBehaviour {
 		prevTargetPosition = target.position;
 		
 		// Auto Res defaults to 640x480 regardless
-		if (globSettings.BUILD_FLAG_GAMESTICK == true)
+		if (globSettings != null && globSettings.BUILD_FLAG_GAMESTICK == true)
 		{
 			// test is required to stop the screen
 			// session being reset whenever the screen

@@ -255,8 +255,8 @@ public class randomTargetCreator : MonoBehaviour
 
 		foreach (Transform child3 in transform)
 		{
-			//remove objects left above the landscape
-			if (child3.position.y > 100)
+			//remove objects left above the landscape (at 100, or 50 after the first sweep missed)
+			if (child3.position.y >= 50)
 			{
 				Destroy(child3.gameObject);
 			}

@@ -5,7 +5,10 @@ using System.Collections;
 
 namespace Boo.Lang
 {
-	public interface ICallable { }
+	public interface ICallable
+	{
+		object Call(object[] args);
+	}
 }
 
 namespace Boo.Lang.Runtime

@@ -286,7 +286,7 @@ public class MenuTests
 		Click("Button_ScoreDone");
 		Assert.StartsWith("MainMenuScene: Invasion | Score  Kills  Bonus | 900  1  1 | 700  1  1 | 600  12  3", Program.Status());
 
-		// An equal score reaches the rank but goes in below it.
+		// An equal score goes in below the entry it equals.
 		Assert.Contains("New high score: 500 ", Played(0, false, 500, setup: () => Table(0, 900, 700, 500, 300, 100)));
 		Assert.Equal(new[] { 500, 500, 300 }, new[] { 2, 3, 4 }.Select(i => PlayerPrefs.GetInt("prefsScore" + i + "-0")));
 		Assert.Contains("Level clear! Score: 100 ", Played(0, true, 100, setup: () => Table(0, 900, 700, 500, 300, 200)));
@@ -336,6 +336,11 @@ public class MenuTests
 		Assert.StartsWith("MainMenuScene: Invasion | Score  Kills  Bonus | 0", Program.Status());
 		Game.Run(5f);
 		Assert.StartsWith("MainMenuScene: Downpour | Score  Kills  Bonus | 10", Program.Status());
+
+		// A on Tutorial starts it at once; the pad is ignored while it loads.
+		ToMenu(() => Levels.GameStick = true);
+		foreach (bool down in new[] { true, false, true }) { Input.SetButton("GameStickA", down); Game.Run(0.3f); }
+		Assert.Equal(-1, Menu("gs_activeScreen"));
 
 		ToMenu();
 		Input.SetKey("Escape", true);

@@ -50,6 +50,8 @@ public class ModeTests
 		Assert.True(Settings().lastScore > 0);
 	}
 
+	class Expiry : Boo.Lang.ICallable { public int calls; public object Call(object[] args) { calls++; return null; } }
+
 	[Fact]
 	public void GauntletLaysItsCorridorOutDropsGunshipsBehindAndEndsAtTheFinish()
 	{
@@ -83,8 +85,11 @@ public class ModeTests
 		// The time runs out before the finish: the clock stands at 0:00 and gives no time bonus.
 		game.StopClock();
 		game.StartClockCountdown(0, 1);
+		Expiry expiry = new Expiry();
+		game.SetCountdownCallback(expiry);
 		Game.Run(2);
 		Assert.Equal("00:00", Game.Find<exSpriteFont>("HUD_ClockText").text);
+		Assert.Equal(1, expiry.calls);
 		ship.transform.position = new Vector3(1300, 41, 0);
 		Game.Run(0.1f);
 		Assert.False(Game.Find<inputDesktop>("inputControllers").enabled);

@@ -247,6 +247,15 @@ public class PlayingTests
 	[Fact]
 	public void QuittingWhilePausedLosesTheGame()
 	{
+		// Paused by the GameStick's Start button: quitting restores the fixed step too.
+		Play(setup: () => { Application.platform = RuntimePlatform.Android; Levels.GameStick = true; });
+		Input.SetButton("Start", true);
+		Frames(1);
+		Input.SetKey("escape", true);
+		Frames(1);
+		Assert.Equal("MainMenuScene", World.loadedLevel);
+		Assert.Equal(0.02f, Time.fixedDeltaTime);
+
 		Play(setup: () => Application.platform = RuntimePlatform.Android, idlePause: true);
 		Game.Run(1.1f);
 		Assert.Equal(0, Time.timeScale);
@@ -360,6 +369,12 @@ public class PlayingTests
 
 		Play("Base", () => Application.platform = RuntimePlatform.Android);
 		Frames(1);
+		Assert.Equal("inputTouchJoypad inputZeemote", Enabled());
+		// Without a settings object the Android choice still completes.
+		handler = Game.Find<inputPlatformHandler>("inputControllers");
+		handler.DisableControls();
+		GameObject.Find("globalSettings").active = false;
+		handler.EnableControls();
 		Assert.Equal("inputTouchJoypad inputZeemote", Enabled());
 		Play("Base", () => { Application.platform = RuntimePlatform.Android; AndroidInput.secondaryTouchEnabled = true; });
 		Frames(1);

@@ -19,7 +19,7 @@ namespace UnityEngine
 		internal static void BeginFrame() { deltaTime = frameLength * timeScale; time += deltaTime; }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended }
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public struct Touch
 	{
@@ -61,7 +61,7 @@ namespace UnityEngine
 		public static void SetButton(string name, bool down) { if (down) buttons.Add(name); else buttons.Remove(name); }
 		/// <summary>Host side: sets an axis; 0 is at rest.</summary>
 		public static void SetAxis(string name, float value) { axes[name] = value; }
-		/// <summary>Host side: a touch of one finger; it is lifted the frame after it Ended.</summary>
+		/// <summary>Host side: a touch of one finger; it is lifted the frame after it Ended or was Canceled.</summary>
 		public static void SetTouch(int id, Vector2 position, TouchPhase phase) { SetTouch(touchList, id, position, phase); }
 		internal static void SetTouch(Dictionary<int, Touch> list, int id, Vector2 position, TouchPhase phase)
 		{
@@ -73,7 +73,7 @@ namespace UnityEngine
 		{
 			foreach (Touch t in list.Values.ToList())
 			{
-				if (t.phase == TouchPhase.Ended) list.Remove(t.fingerId);
+				if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) list.Remove(t.fingerId);
 				else if (t.phase != TouchPhase.Stationary) list[t.fingerId] = new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Stationary };
 			}
 		}
