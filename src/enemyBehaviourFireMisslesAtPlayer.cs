@@ -19,6 +19,9 @@ public class enemyBehaviourFireMisslesAtPlayer : MonoBehaviour
 	[NonSerialized]
 	private static byte referenceCount;
 
+	[NonSerialized]
+	private static float fireRateScale;
+
 	private Transform myTransform;
 
 	private bool isFiring;
@@ -33,9 +36,9 @@ public class enemyBehaviourFireMisslesAtPlayer : MonoBehaviour
 	}
 
 	/// <summary>
-	/// This runs on the first instance only, so the difficulty change is applied only to that
-	/// instance's fireRate. Difficulty 0 doubles the interval, for example 2 s to 4 s. Difficulty 2
-	/// divides it by 0.5, which also gives 4 s.
+	/// This runs on the first instance only and sets the shared difficulty scale that every
+	/// instance applies to its fireRate in Start. Difficulty 0 doubles the interval, for example
+	/// 2 s to 4 s. Difficulty 2 halves it, 2 s to 1 s.
 	/// </summary>
 	public void DoStaticInit()
 	{
@@ -47,15 +50,16 @@ public class enemyBehaviourFireMisslesAtPlayer : MonoBehaviour
 			switch (difficultySelection)
 			{
 			case 2:
-				fireRate /= 0.5f;
+				fireRateScale = 0.5f;
 				break;
 			case 1:
+				fireRateScale = 1f;
 				break;
 			}
 		}
 		else
 		{
-			fireRate *= 2f;
+			fireRateScale = 2f;
 		}
 		haveDoneStaticInit = true;
 	}
@@ -67,6 +71,7 @@ public class enemyBehaviourFireMisslesAtPlayer : MonoBehaviour
 			DoStaticInit();
 		}
 		referenceCount++;
+		fireRate *= fireRateScale;
 		myTransform = base.transform;
 	}
 

@@ -19,6 +19,9 @@ public class enemyBehaviourShootAtPlayer : MonoBehaviour
 	[NonSerialized]
 	private static bool haveDoneStaticInit;
 
+	[NonSerialized]
+	private static float fireRateScale;
+
 	private Transform myTransform;
 
 	private bool isFiring;
@@ -35,8 +38,9 @@ public class enemyBehaviourShootAtPlayer : MonoBehaviour
 	}
 
 	/// <summary>
-	/// This runs on the first instance only, so only that instance's fireRate is scaled. Difficulty
-	/// 0 doubles the interval from 1 s to 2 s, and difficulty 2 makes it about 1.33 s.
+	/// This runs on the first instance only and sets the shared difficulty scale that every
+	/// instance applies to its fireRate in Start. Difficulty 0 doubles the interval from 1 s to
+	/// 2 s, and difficulty 2 shortens it to 0.75 s.
 	/// </summary>
 	public void DoStaticInit()
 	{
@@ -48,15 +52,16 @@ public class enemyBehaviourShootAtPlayer : MonoBehaviour
 			switch (difficultySelection)
 			{
 			case 2:
-				fireRate /= 0.75f;
+				fireRateScale = 0.75f;
 				break;
 			case 1:
+				fireRateScale = 1f;
 				break;
 			}
 		}
 		else
 		{
-			fireRate *= 2f;
+			fireRateScale = 2f;
 		}
 		haveDoneStaticInit = true;
 	}
@@ -68,6 +73,7 @@ public class enemyBehaviourShootAtPlayer : MonoBehaviour
 			DoStaticInit();
 		}
 		referenceCount++;
+		fireRate *= fireRateScale;
 		myTransform = base.transform;
 		// Bullets start half the turret's depth in front of its centre, along its facing.
 		m_bulletFwdAdjustment = Vector3.forward * (myTransform.localScale.z / 2f);

@@ -23,6 +23,8 @@ public class enemyTurretController : MonoBehaviour {
 	static Vector3 forwardAdjustment;
 	[System.NonSerialized]
 	static float turretUpdateTime;
+	[System.NonSerialized]
+	static float fireRateScale;
 	
 	public virtual void  DoStaticInit (){
 	
@@ -53,16 +55,17 @@ public class enemyTurretController : MonoBehaviour {
 		int difficulty = (GameObject.Find("globalSettings").GetComponent(typeof(globalSettings)) as globalSettings).difficultySelection;
 		
 		// fireRate is the delay between shots: difficulty 0 doubles it (1.0 to 2.0 s), and
-		// difficulty 2 divides it by 0.75 (1.0 to about 1.33 s). Only the turret running the
-		// shared setup is adjusted.
+		// difficulty 2 cuts it to three quarters (1.0 to 0.75 s). Every turret applies this shared
+		// scale to its own fireRate in Start.
 		switch (difficulty) {
 			case 0:
-				fireRate *= 2;
+				fireRateScale = 2;
 				break;
 			case 1:
+				fireRateScale = 1;
 				break;
 			case 2:
-				fireRate /= 0.75f;
+				fireRateScale = 0.75f;
 				break;
 		}
 					
@@ -78,6 +81,7 @@ public class enemyTurretController : MonoBehaviour {
 		}
 
 		referenceCount ++;
+		fireRate *= fireRateScale;
 		myTurret = transform.FindChild("turret").transform;
 		turretPos = myTurret.position;
 		mySupport = transform.FindChild("support").transform;		

@@ -44,14 +44,18 @@ public class EnemyTests
 	[Fact]
 	public void FireRatesFollowTheDifficultyAndMissileShipsFireMissiles()
 	{
-		float[][] rates = { new[] { 2f, 2f, 4f }, new[] { 1f, 1f, 2f }, new[] { 1 / 0.75f, 1 / 0.75f, 4f } };
+		// Hard fires faster; a second set (off screen) is scaled as the first.
+		float[][] rates = { new[] { 2f, 2f, 4f }, new[] { 1f, 1f, 2f }, new[] { 0.75f, 0.75f, 1f } };
 		foreach (int d in new[] { 0, 2, 1 })
 		{
 			Load("Tutorial", d);
-			enemyTurretController turret = Spawn(Enemies.Turret(), new Vector3(0, 8, 60)).GetComponent<enemyTurretController>();
-			GameObject gunship = Spawn(Enemies.Gunship(), new Vector3(-40, 6, 80)), missileShip = Spawn(Enemies.MissileShip(), new Vector3(40, 6, 80));
-			Game.Run(0.1f);
-			Assert.Equal(rates[d], new[] { turret.fireRate, gunship.GetComponent<enemyBehaviourShootAtPlayer>().fireRate, missileShip.GetComponent<enemyBehaviourFireMisslesAtPlayer>().fireRate });
+			foreach (Vector3 at in new[] { new Vector3(0, 8, 60), new Vector3(0, 8, 900) })
+			{
+				enemyTurretController turret = Spawn(Enemies.Turret(), at).GetComponent<enemyTurretController>();
+				GameObject gunship = Spawn(Enemies.Gunship(), at + new Vector3(-40, -2, 20)), missileShip = Spawn(Enemies.MissileShip(), at + new Vector3(40, -2, 20));
+				Game.Run(0.1f);
+				Assert.Equal(rates[d], new[] { turret.fireRate, gunship.GetComponent<enemyBehaviourShootAtPlayer>().fireRate, missileShip.GetComponent<enemyBehaviourFireMisslesAtPlayer>().fireRate });
+			}
 		}
 		Assert.DoesNotContain(All<missileFromPool>(), m => m.enabled);
 		Game.Run(2);
