@@ -73,6 +73,7 @@ public class enemyBehaviorEscort : MonoBehaviour
 		((TrailRenderer)leftEngine.GetComponentInChildren(typeof(TrailRenderer))).enabled = false;
 		((TrailRenderer)rightEngine.GetComponentInChildren(typeof(TrailRenderer))).enabled = false;
 		trackingTarget = escortTarget;
+		trackingDistance = sqrDistanceEscort;
 		isFlying = true;
 	}
 

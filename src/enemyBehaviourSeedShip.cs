@@ -250,6 +250,7 @@ public class enemyBehaviourSeedShip : MonoBehaviour
 		{
 			UnityEngine.Object.Destroy(shadow.gameObject);
 		}
+		UnityEngine.Object.Destroy(targetLocation);
 	}
 
 	public virtual void PlayerIsDead()

@@ -87,6 +87,7 @@ public class js_Enemy_Hunter : MonoBehaviour
 	
 	TrailRenderer[] m_engineTrail;					//trails for the engines
 	float[] m_trailTime;									//original trail times - pausing during initial start up
+	Vector3[] m_enginePos;								//engine positions after the launcher offset fix - restored on expiry
 	
 	show_Moving_OnRadar m_radarScript;				//to update blip when we become enabled
 	
@@ -106,7 +107,7 @@ public class js_Enemy_Hunter : MonoBehaviour
 		globalSettings globSettings = (globalSettings) GameObject.Find("globalSettings").GetComponent(typeof(globalSettings));
 		//find out what our quality settings are set to
 		int qualityLevel = globSettings.GetQualityLevel();
-		//5=Fastest, 4=Fast, 3=Simple, 2=Good, 1=Beautiful, 0=Fantastic
+		//0=Fastest, 1=Fast, 2=Simple, 3=Good, 4=Beautiful, 5=Fantastic
 		if( qualityLevel >= 2) m_useTrails = true;
 		else m_useTrails = false;
 		
@@ -147,6 +148,7 @@ public class js_Enemy_Hunter : MonoBehaviour
 		//engine trails
 		m_trailTime 		= new float[p_engineToAnimate.Length];
 		m_engineTrail 		= new TrailRenderer[p_engineToAnimate.Length];
+		m_enginePos 		= new Vector3[p_engineToAnimate.Length];
 		for(int loop = 0; loop < p_engineToAnimate.Length; loop++){
 			m_engineTrail[loop] 		= (TrailRenderer) p_engineToAnimate[loop].GetComponentInChildren(typeof(TrailRenderer));
 			m_trailTime[loop] 		= m_engineTrail[loop].time;	//save original value
@@ -155,9 +157,10 @@ public class js_Enemy_Hunter : MonoBehaviour
 			m_engineTrail[loop].time= (0);         			//pause the effect for now
 			m_engineTrail[loop].enabled = false;			//turn off
 			
-			// The same one-unit local shift is applied here and again on every expiry, so the
-			// offset accumulates with each reuse of the pooled ship.
+			// The one-unit local shift is applied once here; every expiry puts the engine back at
+			// the position saved below, so reuse of the pooled ship does not move it further.
 			p_engineToAnimate[loop].transform.Translate(new Vector3(1, 0, 0), Space.Self);	//Fix the rocket launcher offset
+			m_enginePos[loop] = p_engineToAnimate[loop].localPosition;
 		}
 		
 		// The squared radius is stored once so each frame can compare against sqrMagnitude without
@@ -386,6 +389,8 @@ public class js_Enemy_Hunter : MonoBehaviour
 	public virtual void ObjectExpired()
 	{
 		m_expired = true;
+		StopFireBullets();			//clear the firing flags too, or the relaunched ship never fires again
+		StopFireMissiles();
 		// Stopping coroutines first keeps a pending takeoff or firing loop from running on the
 		// ship after it has gone back to the pool.
 		StopAllCoroutines();		//so we don't murder ourselves twice, and also we don't want to get stuck in any coroutines
@@ -397,7 +402,7 @@ public class js_Enemy_Hunter : MonoBehaviour
 		//disable trail particles, to avoid streaking to our new position
 		for(int loop = 0; loop < p_engineToAnimate.Length; loop++){
 			m_engineTrail[loop].enabled = false;			//turn off
-			p_engineToAnimate[loop].transform.Translate(new Vector3(1, 0, 0), Space.Self);	//Fix the rocket launcher offset
+			p_engineToAnimate[loop].localPosition = m_enginePos[loop];	//restore the fixed rocket launcher offset
 		}
 		
 		m_radarScript.SendMessage("DisableBlip");

@@ -202,6 +202,10 @@ public class WaveTests
 		GameObject.Find("Downpour").GetComponent<js_timedTargetCreator>().StopSpawning();
 		Assert.Equal("1,0", Volley("GunshipManager"));
 		Assert.Equal("5,0", Volley("Manager_LargeBurstGunshipHunter"));
+		// Expired while firing, then relaunched from the pool: it fires again.
+		Manager("Manager_LargeBurstGunshipHunter").GetEnemyManager().transformPool[0].SendMessage("ObjectExpired");
+		Game.Run(3.5f);
+		Assert.Equal("5,0", Volley("Manager_LargeBurstGunshipHunter"));
 		Assert.Equal("0,2", Volley("Manager_MissileHunter"));
 	}
 
