@@ -93,7 +93,6 @@ namespace UnityEngine
 		internal static void EndFrame() { Input.EndFrame(touchList); }
 	}
 
-	public struct Resolution { public int width, height; }
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
 	public static class SleepTimeout { public const int SystemSetting = -2; }
 	public static class Handheld { public static bool use32BitDisplayBuffer = true; }
@@ -103,7 +102,6 @@ namespace UnityEngine
 		public static int width = 1280, height = 720, sleepTimeout;
 		public static ScreenOrientation orientation;
 		public static bool autorotateToLandscapeLeft, autorotateToLandscapeRight, autorotateToPortrait, autorotateToPortraitUpsideDown;
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
 
