@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The enemies the modes lay out (jobs 29 to 32), in the host's levels.</summary>
+/// <summary>The enemies the modes lay out in the host's levels.</summary>
 public class EnemyTests
 {
 	internal static T[] All<T>() where T : Component { return World.Scene().Select(g => g.GetComponent<T>()).Where(c => c != null).ToArray(); }

@@ -56,7 +56,7 @@ public static class Game
 
 	public static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
 
-	/// <summary>Reads a script's private field, where the job shows only there.</summary>
+	/// <summary>Reads a script's private field, where the behaviour shows only there.</summary>
 	public static object Field(object target, string name)
 	{
 		return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);

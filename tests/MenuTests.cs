@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The first level, the settings object and the main menu (jobs 1-12).</summary>
+/// <summary>The first level, the settings object and the main menu.</summary>
 public class MenuTests
 {
 	static readonly string prefs = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid() + ".prefs");

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The Invasion, Gauntlet and Tutorial modes (jobs 21, 23, 26) as the host builds them.</summary>
+/// <summary>The Invasion, Gauntlet and Tutorial modes as the host builds them.</summary>
 public class ModeTests
 {
 	static globalSettings Settings() { return Game.Find<globalSettings>("globalSettings"); }

@@ -57,14 +57,14 @@ public static class Playing
 }
 
 /// <summary>The level base and playing: ship, firing, shield and death, pause, input schemes,
-/// game state, HUD and radar, camera (jobs 13-20), in the endless Downpour and, for the rules,
+/// game state, HUD and radar, camera, in the endless Downpour and, for the rules,
 /// in the bare level base.</summary>
 public class PlayingTests
 {
 	static object F(object o, string field) { return Game.Field(o, field); }
 
 	[Fact]
-	public void Job13_ShipSteersByKeysAndAngleAndHovers()
+	public void ShipSteersByKeysAndAngleAndHovers()
 	{
 		playerMainScript ship = Play();
 		Transform t = ship.transform;
@@ -104,7 +104,7 @@ public class PlayingTests
 	}
 
 	[Fact]
-	public void Job14_FiringQueuesShotsAtTheRateAndLocksOn()
+	public void FiringQueuesShotsAtTheRateAndLocksOn()
 	{
 		playerMainScript ship = Play();
 		targetManager near = Target(new Vector3(15, 41, 60)), far = Target(new Vector3(-5, 41, 100));
@@ -172,7 +172,7 @@ public class PlayingTests
 	}
 
 	[Fact]
-	public void Job15_ShieldOnStartHitsShakeAndDeathLosesTheGame()
+	public void ShieldOnStartHitsShakeAndDeathLosesTheGame()
 	{
 		playerMainScript ship = Play();
 		Game.Run(0.1f);
@@ -214,7 +214,7 @@ public class PlayingTests
 	}
 
 	[Fact]
-	public void Job16_IdleSecondPausesInputResumesAndPauseKeyToggles()
+	public void IdleSecondPausesInputResumesAndPauseKeyToggles()
 	{
 		Play(idlePause: true);
 		Game.Run(1.1f);
@@ -270,7 +270,7 @@ public class PlayingTests
 	static float Force(playerMainScript ship) { return (float)F(ship, "movementForce") * 50; }
 
 	[Fact]
-	public void Job17_TouchSticksSteerAndFire()
+	public void TouchSticksSteerAndFire()
 	{
 		playerMainScript ship = Play(setup: () => Application.platform = RuntimePlatform.Android);
 		Input.SetTouch(0, new Vector2(300, 300), TouchPhase.Began);
@@ -388,7 +388,7 @@ public class PlayingTests
 	}
 
 	[Fact]
-	public void Job18_ScoreMultiplierHealthClockAndWalls()
+	public void ScoreMultiplierHealthClockAndWalls()
 	{
 		Play();
 		Game.Run(2.1f);
@@ -458,7 +458,7 @@ public class PlayingTests
 	}
 
 	[Fact]
-	public void Job19_HudScaledByDensityAndRadarPlacesBlips()
+	public void HudScaledByDensityAndRadarPlacesBlips()
 	{
 		playerMainScript ship = Play(setup: () => globalSettings.screenDensityScaling = 2);
 		Frames(1);
@@ -486,7 +486,7 @@ public class PlayingTests
 	}
 
 	[Fact]
-	public void Job20_CameraFollowsWithHeightDampingAndMaskFollows()
+	public void CameraFollowsWithHeightDampingAndMaskFollows()
 	{
 		playerMainScript ship = Play();
 		Transform cam = Camera.main.transform, t = ship.transform;

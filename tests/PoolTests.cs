@@ -6,7 +6,7 @@ using Xunit;
 using static Playing;
 
 /// <summary>The pools and effects: bullets, missiles, explosions, bonus pickups, score labels,
-/// damage debris and small cubes (jobs 33-37).</summary>
+/// damage debris and small cubes.</summary>
 public class PoolTests
 {
 	static T Pool<T>() where T : Component { return Game.Find<T>("GlobalManager"); }
@@ -34,7 +34,7 @@ public class PoolTests
 	}
 
 	[Fact]
-	public void Job33_EnemyBulletHitsTheUnshieldedShipWithDebris()
+	public void EnemyBulletHitsTheUnshieldedShipWithDebris()
 	{
 		playerMainScript ship = Bare();
 		Frames(1);
@@ -94,7 +94,7 @@ public class PoolTests
 	}
 
 	[Fact]
-	public void Job34_MissileClimbsHomesAndHitsTheShip()
+	public void MissileClimbsHomesAndHitsTheShip()
 	{
 		Bare();
 		Frames(1);
@@ -147,7 +147,7 @@ public class PoolTests
 	static int Shown(explosionFromPool e) { return e.transform.Cast<Transform>().Count(c => c.renderer.enabled); }
 
 	[Fact]
-	public void Job35_ExplosionFlaresShrinkAndExpire()
+	public void ExplosionFlaresShrinkAndExpire()
 	{
 		Bare();
 		Frames(1);
@@ -183,7 +183,7 @@ public class PoolTests
 	}
 
 	[Fact]
-	public void Job36_DroppedBonusFallsAndIsCollected()
+	public void DroppedBonusFallsAndIsCollected()
 	{
 		playerMainScript ship = Play();
 		targetManager target = Target(new Vector3(0, 41, 60), 1, t => { t.canDropBonus = true; t.delayExplosion = false; });
@@ -241,7 +241,7 @@ public class PoolTests
 	}
 
 	[Fact]
-	public void Job37_KillShowsItsScoreLabel()
+	public void KillShowsItsScoreLabel()
 	{
 		Play();
 		targetManager target = Target(new Vector3(50, 0, 300), 1, t => { t.showScorePoints = true; t.isGroundBased = true; });
