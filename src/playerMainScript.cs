@@ -199,7 +199,7 @@ public class playerMainScript : MonoBehaviour
         _upVector = Vector3.up;
         _downVector = -Vector3.up;
         shieldActive = false;
-        ((GameObject)shieldCube.gameObject).active = false;
+        shieldCube.gameObject.active = false;
         globalManager.SetScoreEnabled(false);
     }
 
@@ -238,7 +238,7 @@ public class playerMainScript : MonoBehaviour
         }
         else
         {
-            this.DesktopMove();
+            DesktopMove();
         }
     }
 
@@ -258,26 +258,26 @@ public class playerMainScript : MonoBehaviour
 
     public virtual void MoveForwardBack(float dir)
     {
-        this.moveForceX = dir;
-        this.UpdatePauseStatus();
+        moveForceX = dir;
+        UpdatePauseStatus();
     }
 
     public virtual void MoveLeftRight(float dir)
     {
-        this.moveForceZ = dir;
-        this.UpdatePauseStatus();
+        moveForceZ = dir;
+        UpdatePauseStatus();
     }
 
     public virtual void MoveAngle(float angle)
     {
-        this.UpdatePauseStatus();
+        UpdatePauseStatus();
         movementAngle = angle;
         movementForce = 0;
     }
 
     public virtual void MoveAngle(float angle, float force)
     {
-        this.UpdatePauseStatus();
+        UpdatePauseStatus();
         movementAngle = angle;
         // Raw force is divided by 50, so an input of 50 gives full thrust.
         movementForce = force / 50;
@@ -296,7 +296,7 @@ public class playerMainScript : MonoBehaviour
         // Any input while paused resumes the game immediately.
         if (isPaused)
         {
-            this.DeactivatePause();
+            DeactivatePause();
         }
     }
 
@@ -329,7 +329,7 @@ public class playerMainScript : MonoBehaviour
 
     public virtual void FireProjectile(float x, float y)
     {
-        this.UpdatePauseStatus();
+        UpdatePauseStatus();
         // Heading is in degrees with y as forward; the shot is only queued here and fired in
         // LateUpdate.
         firingAngle = Mathf.Atan2(x, y) * 57.29578f;
@@ -348,7 +348,7 @@ public class playerMainScript : MonoBehaviour
         if (firingAngle != -1)
         {
             // Firing is deferred to LateUpdate so it respects the dead and paused checks.
-            this.FireProjectile(firingAngle);
+            FireProjectile(firingAngle);
             firingAngle = -1;
         }
         if (Physics.Raycast(myTransform.position, _downVector, out hit, rayDistance, rayLayerMask))
@@ -509,7 +509,7 @@ public class playerMainScript : MonoBehaviour
         {
             shieldCube.animation.Stop();
         }
-        ((GameObject)shieldCube.gameObject).active = true;
+        shieldCube.gameObject.active = true;
         shieldCube.animation.Play("anim_PlayerShield");
         shieldCube.audio.Play();
         StartCoroutine("DeactivateShield");
@@ -520,7 +520,7 @@ public class playerMainScript : MonoBehaviour
     {
         yield return new WaitForSeconds(shieldTimeoutValue);
         shieldActive = false;
-        ((GameObject)shieldCube.gameObject).active = false;
+        shieldCube.gameObject.active = false;
     }
 
     public virtual void IncreaseWeaponPower()
@@ -549,7 +549,7 @@ public class playerMainScript : MonoBehaviour
     public virtual void SetProximitySize(int size)
     {
         // Throws if no playerTrackingSphere object with a SphereCollider exists.
-        SphereCollider sphereCollider = (SphereCollider)((Component)GameObject.Find("playerTrackingSphere").transform).collider;
+        SphereCollider sphereCollider = (SphereCollider)GameObject.Find("playerTrackingSphere").transform.collider;
         sphereCollider.radius = size;
     }
 
@@ -560,7 +560,7 @@ public class playerMainScript : MonoBehaviour
             globalManager.SetScoreEnabled(true);
             // levelManager is optional; its messages are skipped when it is unassigned or
             // destroyed.
-            if ((bool)((UnityEngine.Object)levelManager))
+            if ((bool)levelManager)
             {
                 levelManager.SendMessage("InScoreZone");
             }
@@ -572,7 +572,7 @@ public class playerMainScript : MonoBehaviour
         if (other.tag == "ScoreZone")
         {
             globalManager.SetScoreEnabled(false);
-            if ((bool)((UnityEngine.Object)levelManager))
+            if ((bool)levelManager)
             {
                 levelManager.SendMessage("OutScoreZone");
             }
