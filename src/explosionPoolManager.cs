@@ -1,6 +1,4 @@
 using UnityEngine;
-using Boo.Lang;
-using Boo.Lang.Runtime;
  
 [System.Serializable]
 public class explosionPoolManager : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 [System.Serializable]
 public class scoreGroundPointsSprite : MonoBehaviour
@@ -13,7 +12,7 @@ public class scoreGroundPointsSprite : MonoBehaviour
 		
 		transform.Translate(Vector3.up*10);
 		((exSpriteFont)((gameObject.GetComponent(typeof(exSpriteFont))))).text = score .ToString();
-		((Animation)((gameObject.animation))).Play();
+		gameObject.animation.Play();
 		yield return new WaitForSeconds (2f);
 		 	Object.Destroy(gameObject);
 	}

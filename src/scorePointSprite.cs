@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 [System.Serializable]
 public class scorePointSprite : MonoBehaviour{
@@ -31,7 +30,7 @@ public class scorePointSprite : MonoBehaviour{
 		
 		
 		myExFont.text = score .ToString();
-		((Animation)((gameObject.animation))).Play();
+		gameObject.animation.Play();
 		
 		yield return new WaitForSeconds (1.0f);
 		
