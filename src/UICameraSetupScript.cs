@@ -133,8 +133,8 @@ public class UICameraSetupScript : MonoBehaviour {
 		// The sprite has to be added to the clipping plane before the clip is resized, or the
 		// clipping does not cover it.
 		damageBarClip.AddPlane((exPlane)damageBarClip.GetComponentInChildren(typeof(exSprite)));
-		var temp = ((exClipping)damageBarClip.GetComponent(typeof(exClipping))).width;
-		Debug.Log("Width: " + temp + " Scalled: " + (temp * screenScaling));
+		var damageBarWidth = ((exClipping)damageBarClip.GetComponent(typeof(exClipping))).width;
+		Debug.Log("Width: " + damageBarWidth + " Scalled: " + (damageBarWidth * screenScaling));
 		((exClipping)damageBarClip.GetComponent(typeof(exClipping))).width = ((exClipping)damageBarClip.GetComponent(typeof(exClipping))).width * screenScaling;
 		((exClipping)damageBarClip.GetComponent(typeof(exClipping))).height = ((exClipping)damageBarClip.GetComponent(typeof(exClipping))).height * screenScaling;
 

@@ -104,15 +104,15 @@ public class inputTouchJoypad : MonoBehaviour {
         stickB = Vector2.zero;
         
         touchCount = Input.touchCount;
-        foreach(Touch ua in Input.touches) {            
+        foreach(Touch touch in Input.touches) {            
 			// Only finger IDs 0 to 2 are handled. A higher ID stops processing for the rest of
 			// this frame.
-			if (ua.fingerId > 2)
+			if (touch.fingerId > 2)
 			{
 				break;
 			}
 			
-            if (ua.phase == TouchPhase.Began) {
+            if (touch.phase == TouchPhase.Began) {
             	
 				// Screen is paused.
 				if (Time.timeScale == 0)				
@@ -122,11 +122,11 @@ public class inputTouchJoypad : MonoBehaviour {
 				    // A half-width square around the quit button, centered horizontally. Its
 				    // vertical range also uses the half-width, and Y is flipped because the sprite
 				    // position counts from the top.
-				    float myStickCentreX = (float) (quitButton.GetComponent<exSprite>().width*quitButton.GetComponent<exSprite>().scale.x)/2;
-				    float myStickCentreY = (float) Screen.height-((exScreenPosition)quitButton.GetComponent(typeof(exScreenPosition))).y;
+				    float quitHalfWidth = (quitButton.GetComponent<exSprite>().width*quitButton.GetComponent<exSprite>().scale.x)/2;
+				    float quitCentreY = (float) Screen.height-((exScreenPosition)quitButton.GetComponent(typeof(exScreenPosition))).y;
 				    			    
-				    if (ua.position.x >= screenCentre-myStickCentreX && ua.position.x <= screenCentre+myStickCentreX &&
-				        ua.position.y >= myStickCentreY-myStickCentreX && ua.position.y <= myStickCentreY+myStickCentreX)
+				    if (touch.position.x >= screenCentre-quitHalfWidth && touch.position.x <= screenCentre+quitHalfWidth &&
+				        touch.position.y >= quitCentreY-quitHalfWidth && touch.position.y <= quitCentreY+quitHalfWidth)
 	                {
 			            Time.timeScale = 1f;
 			            globalManager.GameLost();	            
@@ -134,9 +134,9 @@ public class inputTouchJoypad : MonoBehaviour {
 			        } 
 				}            	
 			
-                if (ua.position.x < screenCentre) {
-                    touch1 = ua;
-                    leftId = ua.fingerId;                    
+                if (touch.position.x < screenCentre) {
+                    touch1 = touch;
+                    leftId = touch.fingerId;                    
                     // With only one finger down, the other stick is dropped and the loop ends.
                     if (touchCount == 1) {                        
                         rightId = -1;
@@ -144,8 +144,8 @@ public class inputTouchJoypad : MonoBehaviour {
                     }
                 }
                 else {
-                    touch2 = ua;
-                    rightId = ua.fingerId;
+                    touch2 = touch;
+                    rightId = touch.fingerId;
                     
                     if (touchCount == 1) {
                         leftId = -1;
@@ -153,22 +153,22 @@ public class inputTouchJoypad : MonoBehaviour {
                     }
                 }
             }
-            else if (ua.phase == TouchPhase.Ended || ua.phase == TouchPhase.Canceled) {
-                if (ua.fingerId == leftId) {
+            else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) {
+                if (touch.fingerId == leftId) {
                     leftId = -1;
                     // Called with an Ended or Canceled touch only to hide the pad and zero the stick.
-                    SetLeftStick(ua);
+                    SetLeftStick(touch);
                 }
-                else if (ua.fingerId == rightId) {
+                else if (touch.fingerId == rightId) {
                     rightId = -1;
-                    SetRightStick(ua);
+                    SetRightStick(touch);
                 }
             }
             else {
-                if (ua.fingerId == leftId)
-                    touch1 = ua;
-                else if (ua.fingerId == rightId)
-                    touch2 = ua;            
+                if (touch.fingerId == leftId)
+                    touch1 = touch;
+                else if (touch.fingerId == rightId)
+                    touch2 = touch;            
             }
         }
                 

@@ -31,18 +31,16 @@ public class myCamera : MonoBehaviour {
 		myTransform = transform; 
 		distanceVec = Vector3.forward * distance;
 
-		int temporarycheck;
+		int camshake;
 		// Falls back to no shake if the settings object is missing and the call throws.
 		try
 		{
-			temporarycheck = globSettings.GetCameraShake();
+			camshake = globSettings.GetCameraShake();
 		}
 		catch (System.Exception)
 		{
-			temporarycheck = 0;
+			camshake = 0;
 		}
-		
-		int camshake = temporarycheck;
 		
 		// Shake setting 0, 1 or 2 maps to limit and step values; any other value leaves both at
 		// zero, which means no shake.

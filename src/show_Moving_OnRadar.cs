@@ -45,10 +45,10 @@ public class show_Moving_OnRadar : MonoBehaviour {
 
 		if (!haveDoneInit)
 		{
-			GlobalTargetManagerScript g = (GlobalTargetManagerScript)GameObject.Find("GlobalManager").GetComponent(typeof(GlobalTargetManagerScript));
+			GlobalTargetManagerScript globalManager = (GlobalTargetManagerScript)GameObject.Find("GlobalManager").GetComponent(typeof(GlobalTargetManagerScript));
 			
-			offsetVec.x = g.gameBoundsRight;
-			offsetVec.y = g.gameBoundsTop;
+			offsetVec.x = globalManager.gameBoundsRight;
+			offsetVec.y = globalManager.gameBoundsTop;
 		    
 			UICameraSetupScript UICameraScript = (UICameraSetupScript)GameObject.Find("UICamera").GetComponent (typeof(UICameraSetupScript));
 		

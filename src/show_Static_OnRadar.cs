@@ -25,11 +25,11 @@ public class show_Static_OnRadar : MonoBehaviour {
 		// Shared statics are filled in Awake so they are ready before any instance's Start runs.
 		if (!haveDoneInit)
 		{
-			GlobalTargetManagerScript g = 
+			GlobalTargetManagerScript globalManager = 
 				(GlobalTargetManagerScript)GameObject.Find("GlobalManager").GetComponent(typeof(GlobalTargetManagerScript));
 			
-			offsetVec.x = g.gameBoundsRight;
-			offsetVec.y = g.gameBoundsTop;
+			offsetVec.x = globalManager.gameBoundsRight;
+			offsetVec.y = globalManager.gameBoundsTop;
 				    
 			UICameraScript = (UICameraSetupScript)GameObject.Find("UICamera").GetComponent (typeof(UICameraSetupScript));
 		

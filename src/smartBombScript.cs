@@ -49,9 +49,9 @@ public class smartBombScript : MonoBehaviour {
 		// ignored.
 		if (other.tag.Equals("EnemyTarget") || other.tag.Equals("Projectile"))
 		{
-			targetManager p = (targetManager)other.GetComponentInChildren(typeof(targetManager));
+			targetManager target = (targetManager)other.GetComponentInChildren(typeof(targetManager));
 
-			if (p)   p.InstantKill();
+			if (target)   target.InstantKill();
 			
 		}
 	}
