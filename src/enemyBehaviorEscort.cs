@@ -56,7 +56,7 @@ public class enemyBehaviorEscort : MonoBehaviour
 	{
 		if (!player) player = GameObject.Find("hoverShip").transform;
 		referenceCount++;
-		myTransform = base.transform;
+		myTransform = transform;
 		myRigidbody = myTransform.rigidbody;
 		myRigidbody.isKinematic = false;
 		// Thrust is scaled by 50 here and by the frame time in Update, so a speed of 1 gives about
@@ -79,12 +79,12 @@ public class enemyBehaviorEscort : MonoBehaviour
 
 	public void Update()
 	{
-		float num = Time.deltaTime;
+		float frameTime = Time.deltaTime;
 		// Frame times above 0.04 s are replaced with 0.016 s, so a hitch or pause does not produce
 		// one large turn or force step.
-		if (num > 0.04f)
+		if (frameTime > 0.04f)
 		{
-			num = 0.016f;
+			frameTime = 0.016f;
 		}
 		if (!isFlying)
 		{
@@ -94,14 +94,14 @@ public class enemyBehaviorEscort : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 vector = trackingTarget.position - myTransform.position;
-		vector.y = 0f;
-		myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.LookRotation(vector), turningCircle * num);
+		Vector3 toTarget = trackingTarget.position - myTransform.position;
+		toTarget.y = 0f;
+		myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.LookRotation(toTarget), turningCircle * frameTime);
 		// trackingDistance holds a squared distance, so it is compared with sqrMagnitude and no
 		// square root is taken. While inside it the ship only turns and gets no thrust.
-		if (!(vector.sqrMagnitude <= trackingDistance))
+		if (!(toTarget.sqrMagnitude <= trackingDistance))
 		{
-			myRigidbody.AddRelativeForce(movement * num, ForceMode.Acceleration);
+			myRigidbody.AddRelativeForce(movement * frameTime, ForceMode.Acceleration);
 		}
 	}
 
@@ -174,13 +174,13 @@ public class enemyBehaviorEscort : MonoBehaviour
 
 	public virtual void HaveBeenKilled()
 	{
-		base.enabled = false;
+		enabled = false;
 		myRigidbody.isKinematic = true;
 	}
 
 	public void PlayerIsDead()
 	{
-		base.enabled = false;
+		enabled = false;
 	}
 
 	/// <summary>
