@@ -41,7 +41,7 @@ public class enemyBehaviourTrackPlayer : MonoBehaviour
 		if (!player) player = GameObject.Find("hoverShip").transform;
 		if (!globalTargetManager) globalTargetManager = (GlobalTargetManagerScript)GameObject.Find("GlobalManager").GetComponent(typeof(GlobalTargetManagerScript));
 		referenceCount++;
-		myTransform = base.transform;
+		myTransform = transform;
 		myRigidbody = myTransform.rigidbody;
 		// Gunships start kinematic and disabled, so they stay parked and get no Update until the
 		// player's tracker trigger reaches them.
@@ -55,7 +55,7 @@ public class enemyBehaviourTrackPlayer : MonoBehaviour
 		rightEngine.transform.Translate(new Vector3(-1f, 0f, 0f), Space.Self);
 		((TrailRenderer)leftEngine.GetComponentInChildren(typeof(TrailRenderer))).enabled = false;
 		((TrailRenderer)rightEngine.GetComponentInChildren(typeof(TrailRenderer))).enabled = false;
-		base.enabled = false;
+		enabled = false;
 		// Each gunship adds one to the manager's count at Start and takes one off when killed.
 		globalTargetManager.numGunships++;
 	}
@@ -65,19 +65,19 @@ public class enemyBehaviourTrackPlayer : MonoBehaviour
 		// Nothing moves until TakeOff has set isFlying, which happens about 2 s after the first
 		// trigger.
 		if (!isFlying) return;
-		float num = Time.deltaTime;
-		if (num > .04f) num = .016f;
+		float frameTime = Time.deltaTime;
+		if (frameTime > .04f) frameTime = .016f;
 		var toPlayer = player.position - myTransform.position;
 		toPlayer.y = 0;
-		myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.LookRotation(toPlayer), turningCircle * num);
-		if (toPlayer.sqrMagnitude > sqrDistance) myRigidbody.AddRelativeForce((movement * num), ForceMode.Acceleration);
+		myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.LookRotation(toPlayer), turningCircle * frameTime);
+		if (toPlayer.sqrMagnitude > sqrDistance) myRigidbody.AddRelativeForce((movement * frameTime), ForceMode.Acceleration);
 	}
 
 	public void OnTriggerEnter(Collider c)
 	{
 		if (c.CompareTag("playerTracker"))
 		{
-			base.enabled = true;
+			enabled = true;
 			myRigidbody.isKinematic = false;
 			// Only the first entry starts TakeOff, because takeoffTrigger stops it running twice.
 			if (!isFlying) StartCoroutine("TakeOff");
@@ -90,7 +90,7 @@ public class enemyBehaviourTrackPlayer : MonoBehaviour
 		{
 			// Leaving the tracker range parks the gunship again, but isFlying stays set for the
 			// next time it is enabled.
-			base.enabled = false;
+			enabled = false;
 			myRigidbody.isKinematic = true;
 		}
 	}
@@ -105,14 +105,14 @@ public class enemyBehaviourTrackPlayer : MonoBehaviour
 
 	public virtual void HaveBeenKilled()
 	{
-		base.enabled = false;
+		enabled = false;
 		myRigidbody.isKinematic = true;
 		globalTargetManager.numGunships--;
 	}
 
 	public void PlayerIsDead()
 	{
-		base.enabled = false;
+		enabled = false;
 	}
 
 	public virtual System.Collections.IEnumerator TakeOff()
