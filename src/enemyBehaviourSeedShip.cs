@@ -66,21 +66,21 @@ public class enemyBehaviourSeedShip : MonoBehaviour
 
 	public void Update()
 	{
-		float num = Time.deltaTime;
-		if (num > 0.04f)
+		float frameTime = Time.deltaTime;
+		if (frameTime > 0.04f)
 		{
-			num = 0.016f;
+			frameTime = 0.016f;
 		}
 		// The states are: 0 cruise to target, 9 level out, 1 descend, 2 start the seed timer, 3
 		// wait then seed, 4 climb, 99 killed. Any other value does nothing.
 		byte b = state;
 		if (b == 0)
 		{
-			Vector3 vector = targetLocation.transform.position - myTransform.position;
-			myTransform.rotation = Quaternion.Slerp(base.transform.rotation, Quaternion.LookRotation(vector), turningCircle * num);
-			if (!(vector.magnitude <= distance))
+			Vector3 toTarget = targetLocation.transform.position - myTransform.position;
+			myTransform.rotation = Quaternion.Slerp(base.transform.rotation, Quaternion.LookRotation(toTarget), turningCircle * frameTime);
+			if (!(toTarget.magnitude <= distance))
 			{
-				myTransform.Translate(movementVec * num);
+				myTransform.Translate(movementVec * frameTime);
 				return;
 			}
 			// Landing starts with a 20 s timeout. If descending is not finished by then, the ship
@@ -105,7 +105,7 @@ public class enemyBehaviourSeedShip : MonoBehaviour
 			case 1:
 				if (!(myTransform.position.y <= dropOffHeight))
 				{
-					myTransform.Translate(-upwardMoveVec * num);
+					myTransform.Translate(-upwardMoveVec * frameTime);
 					distanceToGround = myTransform.position.y - groundLevel;
 					CheckShadow(distanceToGround);
 				}
@@ -122,11 +122,11 @@ public class enemyBehaviourSeedShip : MonoBehaviour
 			case 3:
 				if (!(Time.time < currentSeedTime))
 				{
-					GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(seedPrefab, myTransform.position, Quaternion.identity);
-					Vector3 seedPosition = gameObject.transform.position;
+					GameObject seed = (GameObject)UnityEngine.Object.Instantiate(seedPrefab, myTransform.position, Quaternion.identity);
+					Vector3 seedPosition = seed.transform.position;
 					// The seed is placed dropOffset (20 units) below the ship.
-					seedPosition.y = gameObject.transform.position.y - dropOffset;
-					gameObject.transform.position = seedPosition;
+					seedPosition.y = seed.transform.position.y - dropOffset;
+					seed.transform.position = seedPosition;
 					SetNewTargetLocation();
 					state = 4;
 				}
@@ -135,7 +135,7 @@ public class enemyBehaviourSeedShip : MonoBehaviour
 				// The climb goes on until the ship is above cruiseHeight, which is 100.
 				if (!(myTransform.position.y > cruiseHeight))
 				{
-					myTransform.Translate(upwardMoveVec * num);
+					myTransform.Translate(upwardMoveVec * frameTime);
 					distanceToGround = myTransform.position.y - groundLevel;
 					CheckShadow(distanceToGround);
 				}
@@ -148,7 +148,7 @@ public class enemyBehaviourSeedShip : MonoBehaviour
 		}
 		else
 		{
-			myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.identity, turningCircle * num);
+			myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.identity, turningCircle * frameTime);
 			// State 1 is entered only once the Slerp reaches identity exactly.
 			if (myTransform.rotation == Quaternion.identity)
 			{
@@ -166,12 +166,12 @@ public class enemyBehaviourSeedShip : MonoBehaviour
 		if (!(distanceToGround >= 80f))
 		{
 			shadowRend.enabled = true;
-			float num = 30f - 30f * (distanceToGround / 80f);
+			float shadowWidth = 30f - 30f * (distanceToGround / 80f);
 			Vector3 localScale = shadow.localScale;
-			localScale.x = num;
+			localScale.x = shadowWidth;
 			shadow.localScale = localScale;
 			localScale = shadow.localScale;
-			localScale.z = num * 1.5f;
+			localScale.z = shadowWidth * 1.5f;
 			shadow.localScale = localScale;
 		}
 		else
@@ -186,21 +186,21 @@ public class enemyBehaviourSeedShip : MonoBehaviour
 	/// </summary>
 	public virtual void SetNewTargetLocation()
 	{
-		Vector2 value = default(Vector2);
-		bool flag = false;
-		while (!flag)
+		Vector2 newTarget = default(Vector2);
+		bool targetFound = false;
+		while (!targetFound)
 		{
-			value = PickNewTarget();
-			if (CheckInBounds(value))
+			newTarget = PickNewTarget();
+			if (CheckInBounds(newTarget))
 			{
-				flag = CheckDistance(value);
+				targetFound = CheckDistance(newTarget);
 			}
 		}
 		Vector3 position = targetLocation.transform.position;
-		position.x = value.x;
+		position.x = newTarget.x;
 		targetLocation.transform.position = position;
 		position = targetLocation.transform.position;
-		position.z = value.y;
+		position.z = newTarget.y;
 		targetLocation.transform.position = position;
 	}
 
