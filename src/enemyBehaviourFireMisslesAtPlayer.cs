@@ -72,7 +72,7 @@ public class enemyBehaviourFireMisslesAtPlayer : MonoBehaviour
 		}
 		referenceCount++;
 		fireRate *= fireRateScale;
-		myTransform = base.transform;
+		myTransform = transform;
 	}
 
 	/// <summary>

@@ -74,7 +74,7 @@ public class enemyBehaviourShootAtPlayer : MonoBehaviour
 		}
 		referenceCount++;
 		fireRate *= fireRateScale;
-		myTransform = base.transform;
+		myTransform = transform;
 		// Bullets start half the turret's depth in front of its centre, along its facing.
 		m_bulletFwdAdjustment = Vector3.forward * (myTransform.localScale.z / 2f);
 	}
