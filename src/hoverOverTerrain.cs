@@ -64,7 +64,7 @@ public class hoverOverTerrain : MonoBehaviour
 
 		// Starts disabled; only OnTriggerEnter with the player's proximity trigger turns hovering
 		// and the shadow on, so craft far from the player do no raycasts.
-		this.enabled = false;
+		enabled = false;
 	}
 
 	public virtual void Update()
@@ -120,7 +120,7 @@ public class hoverOverTerrain : MonoBehaviour
 	{
 		if (c.CompareTag("playerProximity"))
 		{
-			this.enabled = true;
+			enabled = true;
 			shadowRender.enabled = true;
 		}
 	}
@@ -129,18 +129,18 @@ public class hoverOverTerrain : MonoBehaviour
 	{
 		if (c.CompareTag("playerProximity"))
 		{
-			this.enabled = false;
+			enabled = false;
 			shadowRender.enabled = false;
 		}
 	}
 
 	public virtual void SetShadowParent(GameObject obj)
 	{
-		Vector3 shadow_Scale = obj.transform.localScale;
+		Vector3 objectScale = obj.transform.localScale;
 
 		// Shadow is 0.66 of the object's scale, shrunk by the same 1/height share as in Awake.
-		float newScaleX = (shadow_Scale.x * .66f) - (shadow_Scale.x * .66f / hoverTargetHeight);
-		float newScaleZ = (shadow_Scale.z * .66f) - (shadow_Scale.z * .66f / hoverTargetHeight);
+		float newScaleX = (objectScale.x * .66f) - (objectScale.x * .66f / hoverTargetHeight);
+		float newScaleZ = (objectScale.z * .66f) - (objectScale.z * .66f / hoverTargetHeight);
 
 		Vector3 scale = shadow.localScale;
 		scale.x = newScaleX;
