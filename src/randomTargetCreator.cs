@@ -215,7 +215,7 @@ public class randomTargetCreator : MonoBehaviour
 				if (hit.transform.tag != "Ground")
 				{
 					// Every child must have a rigidbody for SweepTest.
-					bool rayHit;
+					bool placeFound;
 					// Shifts the child 2 units left at a time until the sweep below it hits ground
 					// or nothing; this never ends if non-ground stays beneath.
 					while (true)
@@ -226,13 +226,13 @@ public class randomTargetCreator : MonoBehaviour
 						if (child.rigidbody.SweepTest(-Vector3.up, out hit, 50))
 						{
 							//set collision flag
-							if (hit.transform.tag != "Ground") rayHit = false;
-							else rayHit = true;
+							if (hit.transform.tag != "Ground") placeFound = false;
+							else placeFound = true;
 
 						}
-						else rayHit = true;
+						else placeFound = true;
 
-						if (rayHit == true) break;
+						if (placeFound == true) break;
 					}
 				}
 			}
@@ -243,22 +243,22 @@ public class randomTargetCreator : MonoBehaviour
 			}
 		}
 
-		foreach (Transform child2 in transform)
+		foreach (Transform child in transform)
 		{
 			//go down towards landscape
-			if (child2.rigidbody.SweepTest(-Vector3.up, out hit, 500))
+			if (child.rigidbody.SweepTest(-Vector3.up, out hit, 500))
 			{
 				if (hit.transform.tag == "Ground")
-					child2.Translate(-Vector3.up * (hit.distance - 3));
+					child.Translate(-Vector3.up * (hit.distance - 3));
 			}
 		}
 
-		foreach (Transform child3 in transform)
+		foreach (Transform child in transform)
 		{
 			//remove objects left above the landscape (at 100, or 50 after the first sweep missed)
-			if (child3.position.y >= 50)
+			if (child.position.y >= 50)
 			{
-				Destroy(child3.gameObject);
+				Destroy(child.gameObject);
 			}
 		}
 	}
@@ -269,24 +269,24 @@ public class randomTargetCreator : MonoBehaviour
 	/// </summary>
 	public virtual bool CheckPosition(Vector3 vec)
 	{
-		bool tempBoolean;
+		bool outsideExclusion;
 
 		//Check the visual x/z position
 		if (vec.x < leftExclusion || vec.x > rightExclusion)
 		{
 			//make sure the object is placed far away from the origin (in the base)
-			tempBoolean = true;
+			outsideExclusion = true;
 		}
 		else if (vec.z < bottomExclusion || vec.z > topExclusion)
 		{
-			tempBoolean = true;
+			outsideExclusion = true;
 		}
 		else
 		{
-			tempBoolean = false;
+			outsideExclusion = false;
 		}
 
-		return tempBoolean;
+		return outsideExclusion;
 	}
 
 	public virtual void Main() {}
