@@ -1,7 +1,4 @@
-using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// Fixed pool of enemies; members report back with ReturnToPool(id), using the id sent to them at
@@ -50,14 +47,14 @@ public class s_EnemyPoolManager : MonoBehaviour
 
 	public virtual Transform GetPoolObjectTransform()
 	{
-		Transform retVal;
+		Transform pooledTransform;
 
 		// The search start is stored in a byte, so the wrap check only matches while the pool has
 		// at most 256 slots.
 		byte limiter;
 		if (!poolEnabled)
 		{
-			retVal = null;
+			pooledTransform = null;
 		}
 		else
 		{
@@ -84,9 +81,9 @@ public class s_EnemyPoolManager : MonoBehaviour
 			}
 			objectInUse[lastItem] = true;
 			activeObjects++;
-			retVal = transformPool[lastItem];
+			pooledTransform = transformPool[lastItem];
 		}
-		return retVal;
+		return pooledTransform;
 	}
 	
 	public virtual void OnDestroy()
