@@ -1,7 +1,4 @@
-using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// Inactive until a manager calls DeliverPackage; parks far off-screen between drops and releases

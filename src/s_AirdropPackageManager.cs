@@ -1,7 +1,4 @@
-using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// Fixed ring of crates; each delivery takes the next crate even if the previous one is still

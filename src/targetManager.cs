@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Boo.Lang;
 
 /// <summary>
 /// Per-target health, score and death handling. Shared scene references live in statics filled once

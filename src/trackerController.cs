@@ -1,7 +1,4 @@
-using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// TrackerAvailable is false while inside an ExcludeTracker trigger; overlapping zones are not
