@@ -52,15 +52,15 @@ public class enemyBehaviourSeedShip : MonoBehaviour
 		rightBound = globalTargetManager.gameBoundsRight - 100f;
 		topBound = globalTargetManager.gameBoundsTop - 100f;
 		bottomBound = globalTargetManager.gameBoundsBottom + 100f;
-		targetLocation = (GameObject)UnityEngine.Object.Instantiate(locationPrefab, base.transform.position, Quaternion.identity);
+		targetLocation = (GameObject)UnityEngine.Object.Instantiate(locationPrefab, transform.position, Quaternion.identity);
 		SetNewTargetLocation();
 		state = 0;
-		shadow = (Transform)UnityEngine.Object.Instantiate(shadowPrefab, base.transform.position, base.transform.rotation);
+		shadow = (Transform)UnityEngine.Object.Instantiate(shadowPrefab, transform.position, transform.rotation);
 		shadowRend = shadow.renderer;
 		shadowRend.enabled = false;
 		movementVec = Vector3.forward * speed;
 		upwardMoveVec = Vector3.up * speed;
-		myTransform = base.transform;
+		myTransform = transform;
 		myTransform.rotation = Quaternion.identity;
 	}
 
@@ -73,11 +73,10 @@ public class enemyBehaviourSeedShip : MonoBehaviour
 		}
 		// The states are: 0 cruise to target, 9 level out, 1 descend, 2 start the seed timer, 3
 		// wait then seed, 4 climb, 99 killed. Any other value does nothing.
-		byte b = state;
-		if (b == 0)
+		if (state == 0)
 		{
 			Vector3 toTarget = targetLocation.transform.position - myTransform.position;
-			myTransform.rotation = Quaternion.Slerp(base.transform.rotation, Quaternion.LookRotation(toTarget), turningCircle * frameTime);
+			myTransform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(toTarget), turningCircle * frameTime);
 			if (!(toTarget.magnitude <= distance))
 			{
 				myTransform.Translate(movementVec * frameTime);
@@ -98,9 +97,9 @@ public class enemyBehaviourSeedShip : MonoBehaviour
 				shadow.transform.position = hitInfo.point;
 			}
 		}
-		else if (b != 9)
+		else if (state != 9)
 		{
-			switch (b)
+			switch (state)
 			{
 			case 1:
 				if (!(myTransform.position.y <= dropOffHeight))
@@ -206,11 +205,9 @@ public class enemyBehaviourSeedShip : MonoBehaviour
 
 	public virtual Vector2 PickNewTarget()
 	{
-		Vector2 result = default(Vector2);
 		// Each axis is offset by a random whole number from -400 to 399, measured from the current
 		// target.
-		result = new Vector2(targetLocation.transform.position.x + UnityEngine.Random.Range(-400, 400), targetLocation.transform.position.z + UnityEngine.Random.Range(-400, 400));
-		return result;
+		return new Vector2(targetLocation.transform.position.x + UnityEngine.Random.Range(-400, 400), targetLocation.transform.position.z + UnityEngine.Random.Range(-400, 400));
 	}
 
 	public virtual bool CheckInBounds(Vector2 newPos)
