@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -122,18 +121,18 @@ public class GlobalTargetManagerScript : MonoBehaviour
 		{
 			globSettings = null;
 		}
-		int retValue;
-		retValue = 0;
+		int difficulty;
+		difficulty = 0;
 		try
 		{
-			retValue = globSettings.difficultySelection;
+			difficulty = globSettings.difficultySelection;
 		}
 		catch(Exception)
 		{
-			retValue = 0;
+			difficulty = 0;
 		}
 		// Any selection other than 0, 1 or 2 keeps the modifier at its default 0.
-		switch(retValue)
+		switch(difficulty)
 		{
 			case 0:
 				difficultyModifier = 0.25f;
@@ -274,8 +273,6 @@ public class GlobalTargetManagerScript : MonoBehaviour
 
 	private void GameOverSaveState()
 	{
-		bool isTrue;
-		isTrue = true;
 		BonusLost();
 		globSettings.gameHighestBonus = bonusHigh;
 		globSettings.gameTargetsDestroyed = totalTargetsDestroyed;
@@ -284,7 +281,7 @@ public class GlobalTargetManagerScript : MonoBehaviour
 		// In count-up mode this is elapsed time, in countdown mode the time left.
 		tmpSeconds = (clockMinValue * 60) + clockSecValue;
 		globSettings.gameClock = tmpSeconds;
-		if (countdownMode == isTrue)
+		if (countdownMode)
 		{
 			globSettings.gameCountdownMode = true;
 		}
