@@ -278,8 +278,7 @@ public class globalSettings : MonoBehaviour {
 	
 	private void SavePrefMusic()
 	{
-		const bool TRUE = true;
-		if (prefMusic == TRUE)
+		if (prefMusic)
 			PlayerPrefs.SetInt(prefKeyMusic, 1);
 		else
 			PlayerPrefs.SetInt(prefKeyMusic, 0);
@@ -379,8 +378,6 @@ public class globalSettings : MonoBehaviour {
 	
 	public virtual void SetQualityLevel(int quality)
 	{
-		const bool TRUE = true;
-		
 		// Values above the highest Unity quality level are clamped to it; negative values are
 		// ignored entirely and nothing changes.
 		if (quality >= QualitySettings.names.Length)
@@ -392,7 +389,7 @@ public class globalSettings : MonoBehaviour {
 		prefQualitySetting = quality;
 		// GameStick always stores level 0, does not save the pref and uses its own fixed detail
 		// flags.
-		if (BUILD_FLAG_GAMESTICK == TRUE)
+		if (BUILD_FLAG_GAMESTICK)
 		{
 			prefQualitySetting = 0;
 			SetGameStickQuality();			
