@@ -1,6 +1,4 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 [System.Serializable]
@@ -352,7 +350,7 @@ public class menuSelector : MonoBehaviour
 		
 		// Only the first modeName.Length - 1 modes are stored, so Tutorial has no saved table.
 		// Keys combine kind, rank and mode: "prefsScore2-0" is rank 2 of mode 0.
-		for(tableLoop = 0; tableLoop < (int)(modeName.Length - 1); tableLoop++)
+		for(tableLoop = 0; tableLoop < modeName.Length - 1; tableLoop++)
 		{
 			for(loop = 0; loop < numHighScores; loop++)
 			{
@@ -368,7 +366,7 @@ public class menuSelector : MonoBehaviour
 		int loop;
 		int tableLoop;
 		 
-		for(tableLoop = 0; tableLoop < (int)(modeName.Length - 1); tableLoop++)
+		for(tableLoop = 0; tableLoop < modeName.Length - 1; tableLoop++)
 		{
 			for(loop = 0; loop < numHighScores; loop++)
 			{
@@ -416,31 +414,31 @@ public class menuSelector : MonoBehaviour
 		    if (cube1[lineLoopCounter] == 1)
 		    {
 		        // Cubes spawn 400 units to the right of their target and slide in.
-		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400, 0, 0), this.transform.rotation) as Transform;
+		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400, 0, 0), transform.rotation) as Transform;
 		    }
 		    
 		    cubeFinalPos[totalCube] = new Vector3( (titleLeftPos + lineLoopCounter * cubeSpacing), 20, - 605);
 		    if (cube2[lineLoopCounter] == 1)
 		    {
-		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), this.transform.rotation) as Transform;
+		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), transform.rotation) as Transform;
 		    }
 		    
 		    cubeFinalPos[totalCube] = new Vector3( (titleLeftPos + lineLoopCounter * cubeSpacing), 20, - 610);
 		    if (cube3[lineLoopCounter] == 1)
 		    {
-		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), this.transform.rotation) as Transform;
+		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), transform.rotation) as Transform;
 		    }
 		    
 		    cubeFinalPos[totalCube] = new Vector3( (titleLeftPos + lineLoopCounter * cubeSpacing), 20, - 615);
 		    if (cube4[lineLoopCounter] == 1)
 		    {
-		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), this.transform.rotation) as Transform;	    
+		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), transform.rotation) as Transform;	    
 		    }
 		    
 		    cubeFinalPos[totalCube] = new Vector3( (titleLeftPos + lineLoopCounter * cubeSpacing), 20, - 620);
 		    if (cube5[lineLoopCounter] == 1)
 		    {
-		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), this.transform.rotation) as Transform;
+		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), transform.rotation) as Transform;
 		    }
 		}
 
