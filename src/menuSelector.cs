@@ -220,9 +220,9 @@ public class menuSelector : MonoBehaviour
 			int targets = globSettings.gameTargetsDestroyed;
 			bool timeMode = globSettings.gameCountdownMode;
 			
-			int tmp1;
-			int tmp2;
-			int tmp3;
+			int pushedScore;
+			int pushedBonus;
+			int pushedTargets;
 				
 
 			int levelAdjust;
@@ -315,17 +315,17 @@ public class menuSelector : MonoBehaviour
 				if(score > scoreTable[modeSelected, loop])
 				{
 					// Push down stack
-					tmp1 = scoreTable[modeSelected, loop];
+					pushedScore = scoreTable[modeSelected, loop];
 					scoreTable[modeSelected, loop] = score;
-					score = tmp1;
+					score = pushedScore;
 					
-					tmp2 = bonusTable[modeSelected, loop];
+					pushedBonus = bonusTable[modeSelected, loop];
 					bonusTable[modeSelected, loop] = bonus;
-					bonus = tmp2;
+					bonus = pushedBonus;
 					
-					tmp3 = destroyedTable[modeSelected, loop];
+					pushedTargets = destroyedTable[modeSelected, loop];
 					destroyedTable[modeSelected, loop] = targets;
-					targets = tmp3;
+					targets = pushedTargets;
 				}
 			}
 			
