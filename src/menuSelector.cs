@@ -662,26 +662,18 @@ public class menuSelector : MonoBehaviour
 		SELF.HideAllGUI();
 		UpdateModeText();
 		
-		int X = 0;
-		int Y = 0;
-		int Z = 0;
-		
 		Vector3 descPos = guiPanel_GameModeDesc.transform.position;
-		descPos.x = X;
-		descPos.y = Y;
-		descPos.z = Z;
+		descPos.x = 0;
+		descPos.y = 0;
+		descPos.z = 0;
 		guiPanel_GameModeDesc.transform.position = descPos;
 		
 		guiPanel_GameModeDesc.active = true;
 		
-		int A = 0;
-		int B = 0;
-		int C = 0;
-		
 		Vector3 modePos = guiPanel_GameMode.transform.position;
-		modePos.x = A;
-		modePos.y = B;
-		modePos.z = C;
+		modePos.x = 0;
+		modePos.y = 0;
+		modePos.z = 0;
 		guiPanel_GameMode.transform.position = modePos;
 		
 		guiPanel_GameMode.active = true;
@@ -739,14 +731,10 @@ public class menuSelector : MonoBehaviour
 		gs_activeScreen = SCREEN_EXITCONF;
 		SELF.HideAllGUI();
 		
-		int X = 0;
-		int Y = 0;
-		int Z = 0;
-		
 		Vector3 exitPos = guiPanel_ConfirmExit.transform.position;
-		exitPos.x = X;
-		exitPos.y = Y;
-		exitPos.z = Z;
+		exitPos.x = 0;
+		exitPos.y = 0;
+		exitPos.z = 0;
 		guiPanel_ConfirmExit.transform.position = exitPos;
 		
 		guiPanel_ConfirmExit.active = true;
@@ -760,28 +748,20 @@ public class menuSelector : MonoBehaviour
 				
 		SELF.HideAllGUI();
 		
-		int X = 0;
-		int Y = 0;
-		int Z = 0;
-		
 		Vector3 mainPos = guiPanel_Main.transform.position;
-		mainPos.x = X;
+		mainPos.x = 0;
 		// All three values are zero, so the order in which the axes are assigned makes no
 		// difference.
-		mainPos.z = Y;
-		mainPos.y = Z;
+		mainPos.z = 0;
+		mainPos.y = 0;
 		guiPanel_Main.transform.position = mainPos;
 		
 		guiPanel_Main.active = true;
 		
-		int A = 0;
-		int B = 0;
-		int C = 0;
-		
 		Vector3 scoresPos = guiPanel_Scores.transform.position;
-		scoresPos.x = A;
-		scoresPos.z = B;
-		scoresPos.y = C;
+		scoresPos.x = 0;
+		scoresPos.z = 0;
+		scoresPos.y = 0;
 		guiPanel_Scores.transform.position = scoresPos;
 		
 		guiPanel_Scores.active = true;
@@ -831,14 +811,10 @@ public class menuSelector : MonoBehaviour
 		
 		SELF.HideAllGUI();
 		
-		int X = 0;
-		int Y = 0;
-		int Z = 0;
-		
 		Vector3 mainPos = guiPanel_Main.transform.position;
-		mainPos.x = X;
-		mainPos.z = Y;
-		mainPos.y = Z;
+		mainPos.x = 0;
+		mainPos.z = 0;
+		mainPos.y = 0;
 		guiPanel_Main.transform.position = mainPos;
 		
 		guiPanel_Main.active = true;
@@ -851,44 +827,34 @@ public class menuSelector : MonoBehaviour
 		guiPanel_Main.active = false;
 		
 		// panelOffscreenPos is -1500, so panels are parked at z = +1500 as well as deactivated.
-		float X = - panelOffscreenPos;
-		
 		Vector3 mainPos = guiPanel_Main.transform.position;
-		mainPos.z = X;
+		mainPos.z = -panelOffscreenPos;
 		guiPanel_Main.transform.position = mainPos;
 		
 		guiPanel_Scores.active = false;
 		
 		guiPanel_GameMode.active = false;
 		
-		float A = - panelOffscreenPos;
-		
 		Vector3 modePos = guiPanel_GameMode.transform.position;
-		modePos.z = A;
+		modePos.z = -panelOffscreenPos;
 		guiPanel_GameMode.transform.position = modePos;
 		
 		guiPanel_GameModeDesc.active = false;
 		
-		float D = - panelOffscreenPos;
-		
 		Vector3 descPos = guiPanel_GameModeDesc.transform.position;
-		descPos.z = D;
+		descPos.z = -panelOffscreenPos;
 		guiPanel_GameModeDesc.transform.position = descPos;
 		
 		guiPanel_GamePlayed.active = false;
 		
-		float G = - panelOffscreenPos;
-		
 		Vector3 playedPos = guiPanel_GamePlayed.transform.position;
-		playedPos.z = G;
+		playedPos.z = -panelOffscreenPos;
 		guiPanel_GamePlayed.transform.position = playedPos;
 		
 		guiPanel_ConfirmExit.active = false;
 		
-		float J = - panelOffscreenPos;
-		
 		Vector3 exitPos = guiPanel_ConfirmExit.transform.position;
-		exitPos.z = J;
+		exitPos.z = -panelOffscreenPos;
 		guiPanel_ConfirmExit.transform.position = exitPos;
 	}
 	
@@ -1070,10 +1036,8 @@ public class menuSelector : MonoBehaviour
 		
 		guiPanel_GamePlayed.active = true;
 		
-		int C = 0;
-		
 		Vector3 playedPos = guiPanel_GamePlayed.transform.position;
-		playedPos.z = C;
+		playedPos.z = 0;
 		guiPanel_GamePlayed.transform.position = playedPos;
 		
 		// Gives the Done button focus so a gamepad can dismiss the panel without navigating.
