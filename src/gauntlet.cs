@@ -111,21 +111,21 @@ public class gauntlet : MonoBehaviour {
 		int r;
 		int c;
 		Vector3 pos;
-		Transform obj = null;
+		Transform enemy = null;
 			
 		// The (int) cast truncates each step of 240.5 to 240: -1005, -765, -525, -285, -45.
 		for(c=-1005; c<0; c=(int)(c+240.5f)) {
 			for(r=96; r > -110; r-=100) {
 				pos = new Vector3(c, 200, r);
-				obj = (Transform) Instantiate(tractorbeam, pos, Quaternion.identity);
-				MoveToGround(obj);
+				enemy = (Transform) Instantiate(tractorbeam, pos, Quaternion.identity);
+				MoveToGround(enemy);
 				
 				pos = new Vector3(c+55, 200, r-50);
 				// Always true for r 96 and -4 (z 46 and -54); the loop stops before r reaches
 				// -104.
 				if (pos.z>-150) {
-					obj = (Transform) Instantiate(turret, pos, Quaternion.identity);
-					MoveToGround(obj);
+					enemy = (Transform) Instantiate(turret, pos, Quaternion.identity);
+					MoveToGround(enemy);
 				}
 			}
 		}
@@ -134,36 +134,36 @@ public class gauntlet : MonoBehaviour {
 			// Rows at z 96, 28, -40, -108.
 			for(r=96; r > -130; r-=68) {
 				pos = new Vector3(c, 200, r);
-				obj = (Transform) Instantiate(tractorbeam, pos, Quaternion.identity);
-				MoveToGround(obj);
+				enemy = (Transform) Instantiate(tractorbeam, pos, Quaternion.identity);
+				MoveToGround(enemy);
 			}
 			
 			for(r=70; r > -130; r-=80) {
 				pos = new Vector3(c+55, 200, r);
-				obj = (Transform) Instantiate(turret, pos, Quaternion.identity);
-				MoveToGround(obj);
+				enemy = (Transform) Instantiate(turret, pos, Quaternion.identity);
+				MoveToGround(enemy);
 			}
 		}
 		
 		//ends
 		for(c=-1128; c<-200; c+=241) {
 			pos = new Vector3(c, 200, 185);
-			obj = (Transform) Instantiate(tractorbeam, pos, Quaternion.identity);
-			MoveToGround(obj);
+			enemy = (Transform) Instantiate(tractorbeam, pos, Quaternion.identity);
+			MoveToGround(enemy);
 			
 			pos = new Vector3(c, 200, -191);
-			obj = (Transform) Instantiate(tractorbeam, pos, Quaternion.identity);
-			MoveToGround(obj);
+			enemy = (Transform) Instantiate(tractorbeam, pos, Quaternion.identity);
+			MoveToGround(enemy);
 		}
 		
 		for(c=-226; c<1200; c+=180) {
 			pos = new Vector3(c, 200, 185);
-			obj = (Transform) Instantiate(tractorbeam, pos, Quaternion.identity);
-			MoveToGround(obj);
+			enemy = (Transform) Instantiate(tractorbeam, pos, Quaternion.identity);
+			MoveToGround(enemy);
 			
 			pos = new Vector3(c, 200, -191);
-			obj = (Transform) Instantiate(tractorbeam, pos, Quaternion.identity);
-			MoveToGround(obj);
+			enemy = (Transform) Instantiate(tractorbeam, pos, Quaternion.identity);
+			MoveToGround(enemy);
 		}
 	}
 	
