@@ -132,7 +132,7 @@ public class globalSettings : MonoBehaviour {
 			}
 		}
 
-		if (Debug.isDebugBuild) Debug.Log ((string)("Application target framerate: " + Application.targetFrameRate));
+		if (Debug.isDebugBuild) Debug.Log ("Application target framerate: " + Application.targetFrameRate);
 		
 		// Prefs are loaded before the GameStick branch below, so SetQualityLevel here follows
 		// whatever value BUILD_FLAG_GAMESTICK holds at this point.
@@ -150,7 +150,7 @@ public class globalSettings : MonoBehaviour {
 		if (Debug.isDebugBuild)
 		{
 			Debug.Log ("***");
-			Debug.Log ((string)("System Lang: [" + sLang + "]"));
+			Debug.Log ("System Lang: [" + sLang + "]");
 			Debug.Log ("***");
 		}
 		
@@ -478,15 +478,15 @@ public class globalSettings : MonoBehaviour {
 	
 		
 		if (Debug.isDebugBuild)
-		Debug.Log((string) ("android.util.DisplayMetrics" +
-			"\nDensity: " + (float)density +
-			"\nDensityDPI: " + (int)densityDpi +
-			"\nHeightPixels: " + (int)heightPixels +
-			"\nWidthPixels: " + (int)widthPixels + 
-			"\nScaledDensity: " + (float)scaledDensity +
-			"\nXDPI: " + (float)xdpi +
-			"\nYDPI: " + (float)ydpi +
-			"\n."));
+		Debug.Log("android.util.DisplayMetrics" +
+			"\nDensity: " + density +
+			"\nDensityDPI: " + densityDpi +
+			"\nHeightPixels: " + heightPixels +
+			"\nWidthPixels: " + widthPixels + 
+			"\nScaledDensity: " + scaledDensity +
+			"\nXDPI: " + xdpi +
+			"\nYDPI: " + ydpi +
+			"\n.");
 		
 		if (BUILD_FLAG_GAMESTICK == false)
 		{
