@@ -132,7 +132,7 @@ public class globalSettings : MonoBehaviour {
 			}
 		}
 
-		if (Debug.isDebugBuild) Debug.Log ((string)("Application target framerate: " + Application.targetFrameRate));
+		if (Debug.isDebugBuild) Debug.Log ("Application target framerate: " + Application.targetFrameRate);
 		
 		// Prefs are loaded before the GameStick branch below, so SetQualityLevel here follows
 		// whatever value BUILD_FLAG_GAMESTICK holds at this point.
@@ -150,7 +150,7 @@ public class globalSettings : MonoBehaviour {
 		if (Debug.isDebugBuild)
 		{
 			Debug.Log ("***");
-			Debug.Log ((string)("System Lang: [" + sLang + "]"));
+			Debug.Log ("System Lang: [" + sLang + "]");
 			Debug.Log ("***");
 		}
 		
@@ -278,8 +278,7 @@ public class globalSettings : MonoBehaviour {
 	
 	private void SavePrefMusic()
 	{
-		const bool TRUE = true;
-		if (prefMusic == TRUE)
+		if (prefMusic)
 			PlayerPrefs.SetInt(prefKeyMusic, 1);
 		else
 			PlayerPrefs.SetInt(prefKeyMusic, 0);
@@ -379,8 +378,6 @@ public class globalSettings : MonoBehaviour {
 	
 	public virtual void SetQualityLevel(int quality)
 	{
-		const bool TRUE = true;
-		
 		// Values above the highest Unity quality level are clamped to it; negative values are
 		// ignored entirely and nothing changes.
 		if (quality >= QualitySettings.names.Length)
@@ -392,7 +389,7 @@ public class globalSettings : MonoBehaviour {
 		prefQualitySetting = quality;
 		// GameStick always stores level 0, does not save the pref and uses its own fixed detail
 		// flags.
-		if (BUILD_FLAG_GAMESTICK == TRUE)
+		if (BUILD_FLAG_GAMESTICK)
 		{
 			prefQualitySetting = 0;
 			SetGameStickQuality();			
@@ -481,15 +478,15 @@ public class globalSettings : MonoBehaviour {
 	
 		
 		if (Debug.isDebugBuild)
-		Debug.Log((string) ("android.util.DisplayMetrics" +
-			"\nDensity: " + (float)density +
-			"\nDensityDPI: " + (int)densityDpi +
-			"\nHeightPixels: " + (int)heightPixels +
-			"\nWidthPixels: " + (int)widthPixels + 
-			"\nScaledDensity: " + (float)scaledDensity +
-			"\nXDPI: " + (float)xdpi +
-			"\nYDPI: " + (float)ydpi +
-			"\n."));
+		Debug.Log("android.util.DisplayMetrics" +
+			"\nDensity: " + density +
+			"\nDensityDPI: " + densityDpi +
+			"\nHeightPixels: " + heightPixels +
+			"\nWidthPixels: " + widthPixels + 
+			"\nScaledDensity: " + scaledDensity +
+			"\nXDPI: " + xdpi +
+			"\nYDPI: " + ydpi +
+			"\n.");
 		
 		if (BUILD_FLAG_GAMESTICK == false)
 		{

@@ -1,6 +1,4 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 [System.Serializable]
@@ -222,9 +220,9 @@ public class menuSelector : MonoBehaviour
 			int targets = globSettings.gameTargetsDestroyed;
 			bool timeMode = globSettings.gameCountdownMode;
 			
-			int tmp1;
-			int tmp2;
-			int tmp3;
+			int pushedScore;
+			int pushedBonus;
+			int pushedTargets;
 				
 
 			int levelAdjust;
@@ -317,17 +315,17 @@ public class menuSelector : MonoBehaviour
 				if(score > scoreTable[modeSelected, loop])
 				{
 					// Push down stack
-					tmp1 = scoreTable[modeSelected, loop];
+					pushedScore = scoreTable[modeSelected, loop];
 					scoreTable[modeSelected, loop] = score;
-					score = tmp1;
+					score = pushedScore;
 					
-					tmp2 = bonusTable[modeSelected, loop];
+					pushedBonus = bonusTable[modeSelected, loop];
 					bonusTable[modeSelected, loop] = bonus;
-					bonus = tmp2;
+					bonus = pushedBonus;
 					
-					tmp3 = destroyedTable[modeSelected, loop];
+					pushedTargets = destroyedTable[modeSelected, loop];
 					destroyedTable[modeSelected, loop] = targets;
-					targets = tmp3;
+					targets = pushedTargets;
 				}
 			}
 			
@@ -352,7 +350,7 @@ public class menuSelector : MonoBehaviour
 		
 		// Only the first modeName.Length - 1 modes are stored, so Tutorial has no saved table.
 		// Keys combine kind, rank and mode: "prefsScore2-0" is rank 2 of mode 0.
-		for(tableLoop = 0; tableLoop < (int)(modeName.Length - 1); tableLoop++)
+		for(tableLoop = 0; tableLoop < modeName.Length - 1; tableLoop++)
 		{
 			for(loop = 0; loop < numHighScores; loop++)
 			{
@@ -368,7 +366,7 @@ public class menuSelector : MonoBehaviour
 		int loop;
 		int tableLoop;
 		 
-		for(tableLoop = 0; tableLoop < (int)(modeName.Length - 1); tableLoop++)
+		for(tableLoop = 0; tableLoop < modeName.Length - 1; tableLoop++)
 		{
 			for(loop = 0; loop < numHighScores; loop++)
 			{
@@ -416,31 +414,31 @@ public class menuSelector : MonoBehaviour
 		    if (cube1[lineLoopCounter] == 1)
 		    {
 		        // Cubes spawn 400 units to the right of their target and slide in.
-		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400, 0, 0), this.transform.rotation) as Transform;
+		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400, 0, 0), transform.rotation) as Transform;
 		    }
 		    
 		    cubeFinalPos[totalCube] = new Vector3( (titleLeftPos + lineLoopCounter * cubeSpacing), 20, - 605);
 		    if (cube2[lineLoopCounter] == 1)
 		    {
-		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), this.transform.rotation) as Transform;
+		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), transform.rotation) as Transform;
 		    }
 		    
 		    cubeFinalPos[totalCube] = new Vector3( (titleLeftPos + lineLoopCounter * cubeSpacing), 20, - 610);
 		    if (cube3[lineLoopCounter] == 1)
 		    {
-		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), this.transform.rotation) as Transform;
+		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), transform.rotation) as Transform;
 		    }
 		    
 		    cubeFinalPos[totalCube] = new Vector3( (titleLeftPos + lineLoopCounter * cubeSpacing), 20, - 615);
 		    if (cube4[lineLoopCounter] == 1)
 		    {
-		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), this.transform.rotation) as Transform;	    
+		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), transform.rotation) as Transform;	    
 		    }
 		    
 		    cubeFinalPos[totalCube] = new Vector3( (titleLeftPos + lineLoopCounter * cubeSpacing), 20, - 620);
 		    if (cube5[lineLoopCounter] == 1)
 		    {
-		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), this.transform.rotation) as Transform;
+		        cubeObjects[totalCube] = UnityEngine.Object.Instantiate(titleCubePrefab, cubeFinalPos[totalCube++] + new Vector3(400,0,0), transform.rotation) as Transform;
 		    }
 		}
 
@@ -664,26 +662,18 @@ public class menuSelector : MonoBehaviour
 		SELF.HideAllGUI();
 		UpdateModeText();
 		
-		int X = 0;
-		int Y = 0;
-		int Z = 0;
-		
 		Vector3 descPos = guiPanel_GameModeDesc.transform.position;
-		descPos.x = X;
-		descPos.y = Y;
-		descPos.z = Z;
+		descPos.x = 0;
+		descPos.y = 0;
+		descPos.z = 0;
 		guiPanel_GameModeDesc.transform.position = descPos;
 		
 		guiPanel_GameModeDesc.active = true;
 		
-		int A = 0;
-		int B = 0;
-		int C = 0;
-		
 		Vector3 modePos = guiPanel_GameMode.transform.position;
-		modePos.x = A;
-		modePos.y = B;
-		modePos.z = C;
+		modePos.x = 0;
+		modePos.y = 0;
+		modePos.z = 0;
 		guiPanel_GameMode.transform.position = modePos;
 		
 		guiPanel_GameMode.active = true;
@@ -741,14 +731,10 @@ public class menuSelector : MonoBehaviour
 		gs_activeScreen = SCREEN_EXITCONF;
 		SELF.HideAllGUI();
 		
-		int X = 0;
-		int Y = 0;
-		int Z = 0;
-		
 		Vector3 exitPos = guiPanel_ConfirmExit.transform.position;
-		exitPos.x = X;
-		exitPos.y = Y;
-		exitPos.z = Z;
+		exitPos.x = 0;
+		exitPos.y = 0;
+		exitPos.z = 0;
 		guiPanel_ConfirmExit.transform.position = exitPos;
 		
 		guiPanel_ConfirmExit.active = true;
@@ -762,28 +748,20 @@ public class menuSelector : MonoBehaviour
 				
 		SELF.HideAllGUI();
 		
-		int X = 0;
-		int Y = 0;
-		int Z = 0;
-		
 		Vector3 mainPos = guiPanel_Main.transform.position;
-		mainPos.x = X;
+		mainPos.x = 0;
 		// All three values are zero, so the order in which the axes are assigned makes no
 		// difference.
-		mainPos.z = Y;
-		mainPos.y = Z;
+		mainPos.z = 0;
+		mainPos.y = 0;
 		guiPanel_Main.transform.position = mainPos;
 		
 		guiPanel_Main.active = true;
 		
-		int A = 0;
-		int B = 0;
-		int C = 0;
-		
 		Vector3 scoresPos = guiPanel_Scores.transform.position;
-		scoresPos.x = A;
-		scoresPos.z = B;
-		scoresPos.y = C;
+		scoresPos.x = 0;
+		scoresPos.z = 0;
+		scoresPos.y = 0;
 		guiPanel_Scores.transform.position = scoresPos;
 		
 		guiPanel_Scores.active = true;
@@ -833,14 +811,10 @@ public class menuSelector : MonoBehaviour
 		
 		SELF.HideAllGUI();
 		
-		int X = 0;
-		int Y = 0;
-		int Z = 0;
-		
 		Vector3 mainPos = guiPanel_Main.transform.position;
-		mainPos.x = X;
-		mainPos.z = Y;
-		mainPos.y = Z;
+		mainPos.x = 0;
+		mainPos.z = 0;
+		mainPos.y = 0;
 		guiPanel_Main.transform.position = mainPos;
 		
 		guiPanel_Main.active = true;
@@ -853,44 +827,34 @@ public class menuSelector : MonoBehaviour
 		guiPanel_Main.active = false;
 		
 		// panelOffscreenPos is -1500, so panels are parked at z = +1500 as well as deactivated.
-		float X = - panelOffscreenPos;
-		
 		Vector3 mainPos = guiPanel_Main.transform.position;
-		mainPos.z = X;
+		mainPos.z = -panelOffscreenPos;
 		guiPanel_Main.transform.position = mainPos;
 		
 		guiPanel_Scores.active = false;
 		
 		guiPanel_GameMode.active = false;
 		
-		float A = - panelOffscreenPos;
-		
 		Vector3 modePos = guiPanel_GameMode.transform.position;
-		modePos.z = A;
+		modePos.z = -panelOffscreenPos;
 		guiPanel_GameMode.transform.position = modePos;
 		
 		guiPanel_GameModeDesc.active = false;
 		
-		float D = - panelOffscreenPos;
-		
 		Vector3 descPos = guiPanel_GameModeDesc.transform.position;
-		descPos.z = D;
+		descPos.z = -panelOffscreenPos;
 		guiPanel_GameModeDesc.transform.position = descPos;
 		
 		guiPanel_GamePlayed.active = false;
 		
-		float G = - panelOffscreenPos;
-		
 		Vector3 playedPos = guiPanel_GamePlayed.transform.position;
-		playedPos.z = G;
+		playedPos.z = -panelOffscreenPos;
 		guiPanel_GamePlayed.transform.position = playedPos;
 		
 		guiPanel_ConfirmExit.active = false;
 		
-		float J = - panelOffscreenPos;
-		
 		Vector3 exitPos = guiPanel_ConfirmExit.transform.position;
-		exitPos.z = J;
+		exitPos.z = -panelOffscreenPos;
 		guiPanel_ConfirmExit.transform.position = exitPos;
 	}
 	
@@ -1072,10 +1036,8 @@ public class menuSelector : MonoBehaviour
 		
 		guiPanel_GamePlayed.active = true;
 		
-		int C = 0;
-		
 		Vector3 playedPos = guiPanel_GamePlayed.transform.position;
-		playedPos.z = C;
+		playedPos.z = 0;
 		guiPanel_GamePlayed.transform.position = playedPos;
 		
 		// Gives the Done button focus so a gamepad can dismiss the panel without navigating.
