@@ -206,7 +206,6 @@ public class menuSelector : MonoBehaviour
 	
 	public virtual void GetLastPlayedStats()
 	{
-		menuSelector SELF = this;
 		int loop;
 			
 		previousWin = globSettings.previousWin;
@@ -330,16 +329,16 @@ public class menuSelector : MonoBehaviour
 			}
 			
 			// Save new High Scores
-			SELF.SaveScores();
+			SaveScores();
 			// Show New High Score GUI
-			SELF.ShowHighScoreAfterGame(playerWonGame);
+			ShowHighScoreAfterGame(playerWonGame);
 		}
 		else
 		{
-			gameOverString2 = SELF.GetLevelName(modeSelected);
+			gameOverString2 = GetLevelName(modeSelected);
 			menuRollingEnemies.StartShips();
-			SELF.ResetGUI();
-			SELF.ShowLoopingScores();
+			ResetGUI();
+			ShowLoopingScores();
 		}
 	}
 
@@ -450,7 +449,6 @@ public class menuSelector : MonoBehaviour
 	
 	public virtual void Update()
 	{
-		menuSelector SELF = this;
 		
 		if(!titleAnimFinished)
 		{				
@@ -565,18 +563,18 @@ public class menuSelector : MonoBehaviour
 							}
 							if(input == e_gamestickInput.GS_BACK_BUTTON || input == e_gamestickInput.GS_CANCEL)
 							{
-								SELF.DoResetMainMenu();
+								DoResetMainMenu();
 							}						
 							break;
 						
 						case 1:
 							if(input == e_gamestickInput.GS_SELECT)
 							{
-								SELF.DoSelectGameMode();
+								DoSelectGameMode();
 							}
 							if(input == e_gamestickInput.GS_BACK_BUTTON)
 							{
-								SELF.DoConfirmExit();
+								DoConfirmExit();
 							}
 							break;
 						
@@ -591,15 +589,15 @@ public class menuSelector : MonoBehaviour
 							}
 							if(input == e_gamestickInput.GS_SELECT)
 							{
-								SELF.GameModeSelected();
+								GameModeSelected();
 							}
 							if(input == e_gamestickInput.GS_CANCEL)
 							{
-								SELF.DoResetMainMenu();
+								DoResetMainMenu();
 							}
 							if(input == e_gamestickInput.GS_BACK_BUTTON)
 							{
-								SELF.DoConfirmExit();
+								DoConfirmExit();
 							}
 							break;
 						
@@ -614,26 +612,26 @@ public class menuSelector : MonoBehaviour
 							}
 							if(input == e_gamestickInput.GS_SELECT)
 							{
-								SELF.GameDiffSelected();
+								GameDiffSelected();
 							}
 							if(input == e_gamestickInput.GS_CANCEL)
 							{
-								SELF.GoBackSelectMode();
+								GoBackSelectMode();
 							}
 							if(input == e_gamestickInput.GS_BACK_BUTTON)
 							{
-								SELF.DoConfirmExit();
+								DoConfirmExit();
 							}
 							break;
 						
 						case 4:							
 							if(input == e_gamestickInput.GS_SELECT || input == e_gamestickInput.GS_CANCEL)
 							{
-								SELF.DismissGameOverScreen();
+								DismissGameOverScreen();
 							}
 							if(input == e_gamestickInput.GS_BACK_BUTTON)
 							{
-								SELF.DoConfirmExit();
+								DoConfirmExit();
 							}
 							break;
 							
@@ -656,10 +654,9 @@ public class menuSelector : MonoBehaviour
 
 	private void DoSelectGameMode()
 	{
-		menuSelector SELF = this;
 		gs_activeScreen = SCREEN_SELECT_LEVEL;
 		
-		SELF.HideAllGUI();
+		HideAllGUI();
 		UpdateModeText();
 		
 		Vector3 descPos = guiPanel_GameModeDesc.transform.position;
@@ -681,11 +678,10 @@ public class menuSelector : MonoBehaviour
 
 	private void GameModeSelected()
 	{
-		menuSelector SELF = this;
 		// The last mode, Tutorial, skips difficulty and starts straight away.
 		if(modeSelected == modeMax - 1)
 		{
-			SELF.GameDiffSelected();
+			GameDiffSelected();
 			return;
 		}
 		
@@ -695,12 +691,11 @@ public class menuSelector : MonoBehaviour
 	
 	private void GameDiffSelected()
 	{
-		menuSelector SELF = this;
 		difficultySelected = diffSelected;
 		// -1 matches no screen, so gamepad input does nothing while the game loads.
 		gs_activeScreen = -1;
 		
-		SELF.HideAllGUI();
+		HideAllGUI();
 		// The start is routed through the NGUI button's OnClick, so touch and gamepad take the
 		// same path.
 		gButton_GameStart.SendMessage("OnClick");
@@ -714,22 +709,20 @@ public class menuSelector : MonoBehaviour
 
 	private void DismissGameOverScreen()
 	{
-		menuSelector SELF = this;
 		gs_activeScreen = SCREEN_START;
 		
 		// Pressing the Done button via OnClick hides the game-over panel the same way a tap would.
 		gButton_ScoreDone.SendMessage("OnClick");
-		SELF.ShowLoopingScores();
-		SELF.DoResetMainMenu();
+		ShowLoopingScores();
+		DoResetMainMenu();
 	}
 		
 	
 	private void DoConfirmExit()
 	{
-		menuSelector SELF = this;
 		
 		gs_activeScreen = SCREEN_EXITCONF;
-		SELF.HideAllGUI();
+		HideAllGUI();
 		
 		Vector3 exitPos = guiPanel_ConfirmExit.transform.position;
 		exitPos.x = 0;
@@ -742,11 +735,10 @@ public class menuSelector : MonoBehaviour
 
 	private void DoResetMainMenu()
 	{
-		menuSelector SELF = this;
 		gs_activeScreen = SCREEN_START;
 		guiPanel_ConfirmExit.active = false;
 				
-		SELF.HideAllGUI();
+		HideAllGUI();
 		
 		Vector3 mainPos = guiPanel_Main.transform.position;
 		mainPos.x = 0;
@@ -767,7 +759,7 @@ public class menuSelector : MonoBehaviour
 		guiPanel_Scores.active = true;
 		
 		
-		SELF.UpdateScorePanel();
+		UpdateScorePanel();
 	}
 
 	
@@ -806,10 +798,9 @@ public class menuSelector : MonoBehaviour
 	
 	private void ResetGUI()
 	{
-		menuSelector SELF = this;
 		gs_activeScreen = SCREEN_START;
 		
-		SELF.HideAllGUI();
+		HideAllGUI();
 		
 		Vector3 mainPos = guiPanel_Main.transform.position;
 		mainPos.x = 0;
@@ -939,8 +930,7 @@ public class menuSelector : MonoBehaviour
 	
 	public virtual void UpdateModeText()
 	{
-		menuSelector SELF = this;
-		gLabel_modeTitle.text = SELF.GetLevelName(modeSelected);
+		gLabel_modeTitle.text = GetLevelName(modeSelected);
 		gLabel_modeDescription.text = LanguageManager.GetText(modeDescription[modeSelected]);
 		
 		if(globSettings.BUILD_FLAG_GAMESTICK)
@@ -1006,10 +996,9 @@ public class menuSelector : MonoBehaviour
 
 	private void UpdateScorePanel()
 	{
-		menuSelector SELF = this;
 		
-		SELF.SetMainButtons();
-		gLabel_TitleGameMode.text = SELF.GetLevelName(scoreModeDisplayed);
+		SetMainButtons();
+		gLabel_TitleGameMode.text = GetLevelName(scoreModeDisplayed);
 		gLabel_Title1.text = string.Empty;
 		gLabel_Title2.text = string.Empty;
 		
@@ -1056,11 +1045,10 @@ public class menuSelector : MonoBehaviour
 	
 	private void ShowLoopingScores()
 	{
-		menuSelector SELF = this;
 		
 		menuRollingEnemies.StopExplosions();
 		menuRollingEnemies.StartShips();
-		SELF.UpdateScorePanel();
+		UpdateScorePanel();
 		StartCoroutine("CycleScorePanel");
 	}
 	
@@ -1085,10 +1073,9 @@ public class menuSelector : MonoBehaviour
 	
 	private void ShowHighScoreAfterGame(bool positiveGame)
 	{
-		menuSelector SELF = this;
 		
-		SELF.HideAllGUI();
-		SELF.PlayedGameScorePanel();
+		HideAllGUI();
+		PlayedGameScorePanel();
 	}
 	
 	private string GetLevelName(int levelNum)
